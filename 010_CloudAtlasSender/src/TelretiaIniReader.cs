@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+
+public class TelretiaIniReader : TelretiaIniBase
+{
+    public TelretiaIniReader(string iniPath) : base(iniPath)
+    {
+    }
+
+    public string ReadValue(string section, string key)
+    {   
+        // The header must be exactly "[section]" followed by CRLF. Matching is case-sensitive and
+        // uses the first occurrence.
+        string node = string.Format("[{0}]{1}", section, c_lineSplit);
+        int node_StartIndex = pMainContent.IndexOf(node);
+        if (node_StartIndex < 0)
+        {
+            return string.Empty;
+        }
+
+        // The section ends at the next line that starts with '['.
+        int start = pMainContent.IndexOf("\r\n[", node_StartIndex + 1);
+        if (start < 0)
+        {
+            start = pMainContent.Length - 1;
+        }
+
+        // A key must begin a line, as "\r\nKey=". Spaces around '=' count as part of the key or
+        // value.
+        string key1 = string.Format("{0}{1}=", c_lineSplit, key);
+        int startIndex = pMainContent.IndexOf(key1, node_StartIndex + 1);
+        if (startIndex < 0 || startIndex >= start)
+        {
+            return string.Empty;
+        }
+
+        int endIndex = pMainContent.IndexOf(c_lineSplit, startIndex + 1);
+        if (endIndex < 0)
+        {
+            endIndex = pMainContent.Length;
+        }
+        // Example: for "\r\nId=7\r\n" found at 20, key1 is 5 characters long, so the value starts
+        // at 25 and runs endIndex-25 characters.
+        string value = pMainContent.Substring(startIndex + key1.Length, endIndex - key1.Length - startIndex);
+        return value;
+    }
+
+    public List<string> GetAllSections()
+    {
+        List<string> sections = new List<string>();
+        string s = string.Format("]{0}", c_lineSplit);
+        int start = 0; 
+        while(true)
+        {
+            // Each "]\r\n" is taken as the end of a header, and the text back to the preceding '['
+            // is the section name.
+            int end = pMainContent.IndexOf(s, start + 1);
+            if (end < 0)
+            {
+                break;
+            }
+            int dividerIndex = end;
+            while (!pMainContent[dividerIndex].Equals('['))
+            {
+                dividerIndex--;
+            }
+            string tempStr = pMainContent.Substring(dividerIndex + 1, end - dividerIndex - 1);
+            sections.Add(tempStr);
+            //查找下一个section
+            start = end + 1;
+        }
+        return sections;
+    }
+}

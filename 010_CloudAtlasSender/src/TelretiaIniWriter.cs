@@ -1,0 +1,161 @@
+using System.IO;
+using System.Text;
+
+public class TelretiaIniWriter : TelretiaIniBase
+{
+    public TelretiaIniWriter(string iniPath) : base(iniPath)
+    {
+    }
+
+    /// <summary>
+    /// 移除某个字段
+    /// </summary>
+    public bool RemoveEntry(string section, string key)
+    {
+        string node = string.Format("[{0}]{1}", section, c_lineSplit);
+        int node_StartIndex = pMainContent.IndexOf(node);
+        if (node_StartIndex < 0)
+        {
+            return false;
+        }
+        int start = pMainContent.IndexOf("\r\n[", node_StartIndex + 1);
+        if (start < 0)
+        {
+            start = pMainContent.Length - 1;
+        }
+        string key1 = string.Format("{0}{1}=", c_lineSplit, key);
+        int startIndex = pMainContent.IndexOf(key1, node_StartIndex + 1);
+        if (startIndex < 0 || startIndex >= start)
+        {
+            return false;
+        }
+        int endIndex = pMainContent.IndexOf(c_lineSplit, startIndex + 1);
+        if (endIndex < 0)
+        {
+            endIndex = pMainContent.Length;
+        }
+        // Removes the CRLF in front of the key together with the key's line, leaving the following
+        // line break in place.
+        m_MainContent = pMainContent.Remove(startIndex, endIndex - startIndex);
+        WriteToFile();
+        return true;
+    }
+
+    /// <summary>
+    /// 移除某个section
+    /// </summary>
+    public bool RemoveSection(string section)
+    {
+        string node = string.Format("[{0}]{1}", section, c_lineSplit);
+        int node_StartIndex = pMainContent.IndexOf(node);
+        if (node_StartIndex < 0)
+        {
+            return false;
+        }
+        // The section runs up to the next '[' anywhere, including one inside a value.
+        int end = pMainContent.IndexOf("[", node_StartIndex + 1);
+        if (end < 0)
+        {
+            end = pMainContent.Length;
+        }
+        m_MainContent = pMainContent.Remove(node_StartIndex, end - node_StartIndex);
+        WriteToFile();
+        return true;
+    }
+
+    public void WriteValue(string section, string key, string value)
+    {
+        if (string.IsNullOrEmpty(pMainContent))
+        {
+            AddNewValue(section, key, value);
+            return;
+        }
+        string node = string.Format("[{0}]{1}", section, c_lineSplit);
+        int node_StartIndex = pMainContent.IndexOf(node);
+        if (node_StartIndex < 0)
+        {
+            AddNewValue(section, key, value);
+            return;
+        }
+        int start = pMainContent.IndexOf("\r\n[", node_StartIndex + 1);
+        if (start < 0)
+        {
+            // Unlike the reader, this uses Length, so a new key can be inserted at the very end of
+            // the content.
+            start = pMainContent.Length;
+        }
+
+        
+        string key1 = string.Format("{0}{1}=", c_lineSplit, key);
+        int startIndex = pMainContent.IndexOf(key1, node_StartIndex + 1);
+        if (startIndex < 0 || startIndex >= start)
+        {
+            // A missing key is added as the last line of its section.
+            AddValueWithSction(start, key, value);
+        }
+        else
+        {
+            int endIndex = pMainContent.IndexOf(c_lineSplit, startIndex + 1);
+            if (endIndex < 0)
+            {
+                endIndex = pMainContent.Length;
+            }
+            // The old text after '=' is removed, then the new value is inserted at the same
+            // offset.
+            m_MainContent = pMainContent.Remove(startIndex + key1.Length, endIndex - key1.Length - startIndex);
+            m_MainContent = pMainContent.Insert(startIndex + key1.Length, value);
+            WriteToFile();
+        }
+    }
+
+    private void AddValueWithSction(int index, string key, string value)
+    {
+        StringBuilder nativeStr = new StringBuilder();
+        string s = string.Format("{0}={1}", key, value);
+        nativeStr.AppendLine();
+        nativeStr.Append(s);
+        // Steps back over trailing CR and LF so the new line follows the section's last non-empty
+        // line.
+        while (pMainContent[index - 1].ToString().Equals("\r") || pMainContent[index - 1].ToString().Equals("\n"))
+        {
+            index--;
+        }
+        m_MainContent = pMainContent.Insert(index, nativeStr.ToString());
+        WriteToFile();
+    }
+
+    private void AddNewValue(string section, string key, string value)
+    {
+        // A new section is appended at the end. It is preceded by a line break only when content
+        // already exists.
+        StringBuilder strBuilder = new StringBuilder(m_MainContent);
+        string node = string.Format("[{0}]", section);
+        string str = string.Format("{0}={1}", key, value);
+        if (!string.IsNullOrEmpty(m_MainContent))
+        {
+            strBuilder.AppendLine();
+        }
+        strBuilder.AppendLine(node);
+        strBuilder.Append(str);
+        m_MainContent = strBuilder.ToString();
+        WriteToFile();
+    }
+
+    private void WriteToFile()
+    {
+        // Write errors are swallowed. m_MainContent keeps the change even if the file was not
+        // written.
+        try
+        {
+            StreamWriter sw = new StreamWriter(m_IniPath, false, m_Encoding);
+            sw.Write(m_MainContent);
+            sw.Close();
+            sw.Dispose();
+        }
+        catch (System.Exception)
+        {
+            return;
+        }
+    }
+
+}
