@@ -154,7 +154,7 @@ namespace VR_Dallavia_Installer
 
 			// Each entry needs "name" and "language". A repeated name throws on Add, which fails
 			// the type initializer and makes Localization unusable.
-			foreach (var area in langueAreaNode)
+			foreach (LitJson.JsonData area in langueAreaNode)
 			{
 				var region = area["name"].ToString();
 				var langueArr = area["language"];
@@ -342,7 +342,7 @@ namespace VR_Dallavia_Installer
 			if (langueAreaNode == null || !langueAreaNode.IsArray || langueAreaNode.Count <= 0)
 				return null;
 			// Returns the name of the first entry whose id matches, or null when none does.
-			foreach (var lang in langueAreaNode)
+			foreach (LitJson.JsonData lang in langueAreaNode)
 			{
 				var id = lang["id"].ToString();
 				var name = lang["name"].ToString();
@@ -389,7 +389,7 @@ namespace VR_Dallavia_Installer
 			var langueAreaNode = rootNode["LangueArea"];
 			if (langueAreaNode == null || !langueAreaNode.IsArray || langueAreaNode.Count <= 0)
 				return null;
-			foreach (var lang in langueAreaNode)
+			foreach (LitJson.JsonData lang in langueAreaNode)
 			{
 				var regionKey = lang["key"].ToString();
 				var name = lang["name"].ToString();
@@ -408,7 +408,7 @@ namespace VR_Dallavia_Installer
 			var langueAreaNode = rootNode["LangueArea"];
 			if (langueAreaNode == null || !langueAreaNode.IsArray || langueAreaNode.Count <= 0)
 				return null;
-			foreach (var lang in langueAreaNode)
+			foreach (LitJson.JsonData lang in langueAreaNode)
 			{
 				var regionKey = lang["key"].ToString();
 				var name = lang["name"].ToString();

@@ -33,8 +33,11 @@ namespace DevTools.Tests
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
+                StandardOutputEncoding = System.Text.Encoding.UTF8,
+                StandardErrorEncoding = System.Text.Encoding.UTF8,
                 WorkingDirectory = WorkingDirectory,
             };
+            info.EnvironmentVariables["LANG"] = "C.UTF-8";
             foreach (var pair in Environment)
                 info.EnvironmentVariables[pair.Key] = pair.Value;
             using (var process = Process.Start(info))

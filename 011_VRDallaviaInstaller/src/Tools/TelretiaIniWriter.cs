@@ -113,7 +113,7 @@ namespace VR_Dallavia_Installer.Tools
 
             // Math.Min keeps the removal length inside the content when the key line is the last
             // one.
-            int removeLength = Math.Min(lineEnd - keyOfSecIndexStart + 1, pMainContent.Length - keyOfSecIndexStart);
+            int removeLength = Math.Min(lineEnd - keyOfSecIndexStart, pMainContent.Length - keyOfSecIndexStart);
             m_MainContent = pMainContent.Remove(keyOfSecIndexStart, removeLength);
             WriteToFile();
             return true;
@@ -156,7 +156,7 @@ namespace VR_Dallavia_Installer.Tools
         {
             StringBuilder sb = new StringBuilder();
             String def = String.Format("{0}={1}", key, value);
-            sb.AppendLine();
+            sb.Append(c_lineSplit);
             sb.Append(def);
 
             // Steps back over trailing CR/LF so the new line, which starts with its own line
@@ -186,10 +186,10 @@ namespace VR_Dallavia_Installer.Tools
             // a blank line.
             if (!String.IsNullOrEmpty(m_MainContent))
             {
-                sb.AppendLine();
+                sb.Append(c_lineSplit);
             }
 
-            sb.AppendLine(secStr);
+            sb.Append(secStr + c_lineSplit);
             sb.Append(def);
             m_MainContent = sb.ToString();
             WriteToFile();

@@ -157,7 +157,7 @@ namespace VR_Dallavia_Installer.Tools
                 return String.Empty;
             }
 
-            IniTool ini = new IniTool(fullPath);
+            TelretiaIniReader ini = new TelretiaIniReader(fullPath);
             return ini.ReadValue("Info", "SpaceRequiredDisplay");
         }
 
@@ -169,7 +169,7 @@ namespace VR_Dallavia_Installer.Tools
                 return 0;
             }
 
-            IniTool ini = new IniTool(fullPath);
+            TelretiaIniReader ini = new TelretiaIniReader(fullPath);
             String ret = ini.ReadValue("Info", "SpaceRequiredLength");
             long length = 0;
 
