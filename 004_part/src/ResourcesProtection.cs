@@ -285,7 +285,8 @@ public static class SIPCDataStorage
 
         public Hashtable[] GetList()
         {
-            return m_dataStorageHashTable;
+            // Plain copies: Mono cannot serialize a synchronized Hashtable to a remote caller.
+            return Array.ConvertAll(m_dataStorageHashTable, table => { lock (table.SyncRoot) return new Hashtable(table); });
         }
         /// <summary>
         /// 保存值
@@ -361,5 +362,7 @@ public enum PackageStatus
     Success,//成功
     Failded,//失败
     Cancel,//取消
-    ReBuild//重新打包
+    ReBuild,//重新打包
+    // The names the tray window (ToolTips) reads, in the same order.
+    Pending = Waiting, Building = Packing, Finished = Success, Fail = Failded, Aborting = Cancel, ToBeRebuild = ReBuild
 }

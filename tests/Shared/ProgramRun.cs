@@ -21,6 +21,17 @@ namespace DevTools.Tests
             return path;
         }
 
+        public static string RepositoryRoot
+        {
+            get
+            {
+                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                while (!File.Exists(Path.Combine(dir, "DevTools.sln")))
+                    dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+                return dir;
+            }
+        }
+
         public static string Built(string fileName)
         {
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName);

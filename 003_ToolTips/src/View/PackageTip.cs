@@ -60,7 +60,7 @@ namespace ToolTips.View
         {
             // The hook reports clicks anywhere on screen. A click outside the form's screen
             // rectangle hides the popup and its menu.
-            if (e.Clicks > 0 && WindowState != FormWindowState.Minimized)
+            if (e.Clicks > 0 && !IsMin)
             {
                 Point location = Location;
                 Size size = Size;
