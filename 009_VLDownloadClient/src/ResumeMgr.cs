@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 
@@ -52,6 +55,72 @@ namespace VLDownloadClient
         public ResumeMgr()
         {
 
+        }
+
+        /// <summary>
+        /// Records by Url. ResumeFile holds one line per record: Url, BreakPoint and FileSize,
+        /// tab-separated.
+        /// </summary>
+        private Dictionary<string, ResumeData> m_Records;
+        private readonly object m_Locker = new object();
+
+        private Dictionary<string, ResumeData> Records
+        {
+            get
+            {
+                if (m_Records == null)
+                {
+                    m_Records = new Dictionary<string, ResumeData>();
+                    if (File.Exists(ResumeFilePath))
+                    {
+                        foreach (string line in File.ReadAllLines(ResumeFilePath))
+                        {
+                            string[] fields = line.Split('\t');
+                            if (fields.Length == 3)
+                                m_Records[fields[0]] = new ResumeData { Url = fields[0], BreakPoint = long.Parse(fields[1]), FileSize = long.Parse(fields[2]) };
+                        }
+                    }
+                }
+                return m_Records;
+            }
+        }
+
+        /// <summary>
+        /// The record of a download stopped part way, or null.
+        /// </summary>
+        public ResumeData GetResumeData(string url)
+        {
+            lock (m_Locker)
+            {
+                ResumeData data;
+                return Records.TryGetValue(url, out data) ? data : null;
+            }
+        }
+
+        public void SaveResumeData(ResumeData data)
+        {
+            lock (m_Locker)
+            {
+                Records[data.Url] = data;
+                Save();
+            }
+        }
+
+        public void RemoveResumeData(string url)
+        {
+            lock (m_Locker)
+            {
+                if (Records.Remove(url))
+                    Save();
+            }
+        }
+
+        private void Save()
+        {
+            var lines = new List<string>();
+            foreach (ResumeData data in m_Records.Values)
+                lines.Add(data.Url + "\t" + data.BreakPoint + "\t" + data.FileSize);
+            File.WriteAllLines(ResumeFilePath, lines);
         }
     }
 }
