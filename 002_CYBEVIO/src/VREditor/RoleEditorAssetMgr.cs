@@ -352,8 +352,8 @@ namespace CYBEVIO.VREditor
                         if (RequestResourceListFinish != null)
                         {
                             // Each failed download reports Fail right away with the partial list.
-                            // If any download fails, Success never fires, because the failed one
-                            // is counted but the final check is only reached on success.
+                            // If any download fails, Success never fires, because the list never
+                            // holds every id.
                             RequestResourceListFinish(ReturnCode.Fail, dataList, objParam);
                         }
                         return;
@@ -363,9 +363,9 @@ namespace CYBEVIO.VREditor
                     assetData.obj = param.obj;
                     assetData.downLoadAssetState = DownLoadAssetState.Succeed;
                     dataList.Add(assetData);
-                    // Success fires once, on the callback that makes the count reach amount. If
-                    // every id is invalid, amount is 0 and no callback is ever made.
-                    if (nFinishCount == amount)
+                    // Success fires once, on the callback that completes the list. If every id
+                    // is invalid, amount is 0 and no callback is ever made.
+                    if (dataList.Count == amount)
                     {
                         RequestResourceListFinish(ReturnCode.Success, dataList, objParam);
                     }
