@@ -37,6 +37,7 @@ namespace VritualLife.VREditor
         RT_SKYBOX,
         RT_TERRAINDATA,
         RT_TERRAINPREFAB,
+        RT_ANIMATION,
     }
 
     public class NdAssetData

@@ -31,15 +31,61 @@ namespace UnityEngine
     public static partial class Host
     {
         /// <summary>
-        /// The engine's import of an asset file: a .prefab is a GameObject asset (blank: the art is
-        /// not here), any other file a TextAsset with its bytes.
+        /// The engine's import of an asset file (the art itself is not here). A .prefab is a
+        /// GameObject asset: each line that is not a # comment adds an object under it, given by
+        /// its path ("a/b") and any of layer=N, renderer=SHADER, skybox=SHADER and animator. An
+        /// .anim is an AnimationClip whose length in seconds is the file's text, a .wav or .ogg an
+        /// AudioClip, a .mat a Material whose shader name is the text; any other file is a
+        /// TextAsset with its bytes.
         /// </summary>
         public static Object LoadAsset(string file)
         {
             string name = Path.GetFileNameWithoutExtension(file);
-            if (file.EndsWith(".prefab"))
-                return new GameObject(name, false);
-            return new TextAsset { name = name, bytes = File.ReadAllBytes(file) };
+            string text = File.ReadAllText(file).Trim();
+            switch (Path.GetExtension(file))
+            {
+                case ".prefab":
+                    var asset = new GameObject(name, false);
+                    foreach (string line in text.Split('\n').Select(l => l.Trim()).Where(l => l != "" && !l.StartsWith("#")))
+                        AddPart(asset, line.Split(' '));
+                    return asset;
+                case ".anim":
+                    return new AnimationClip { name = name, length = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture) };
+                case ".wav":
+                case ".ogg":
+                    return new AudioClip { name = name };
+                case ".mat":
+                    return new Material(new Shader { name = text }) { name = name };
+                default:
+                    return new TextAsset { name = name, bytes = File.ReadAllBytes(file) };
+            }
+        }
+
+        static void AddPart(GameObject asset, string[] fields)
+        {
+            Transform node = asset.transform;
+            foreach (string step in fields[0].Split('/'))
+            {
+                Transform child = node.Find(step);
+                if (child == null)
+                {
+                    child = new GameObject(step, false).transform;
+                    child.SetParent(node, false);
+                }
+                node = child;
+            }
+            foreach (string field in fields.Skip(1))
+            {
+                string[] pair = field.Split('=');
+                if (pair[0] == "layer")
+                    node.gameObject.layer = int.Parse(pair[1]);
+                else if (pair[0] == "renderer")
+                    node.gameObject.AddComponent<MeshRenderer>().material = new Material(new Shader { name = pair[1] });
+                else if (pair[0] == "skybox")
+                    node.gameObject.AddComponent<Skybox>().material = new Material(new Shader { name = pair[1] });
+                else if (pair[0] == "animator")
+                    node.gameObject.AddComponent<Animator>();
+            }
         }
     }
 

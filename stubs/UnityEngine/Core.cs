@@ -112,6 +112,11 @@ namespace UnityEngine
             return components.OfType<T>().FirstOrDefault();
         }
 
+        public T GetComponentInChildren<T>() where T : class
+        {
+            return GetComponentsInChildren<T>().FirstOrDefault();
+        }
+
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class
         {
             var found = new List<T>();
@@ -163,12 +168,14 @@ namespace UnityEngine
         public Transform transform { get { return gameObject.transform; } }
         public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class { return gameObject.GetComponentsInChildren<T>(includeInactive); }
+        public T GetComponentInChildren<T>() where T : class { return gameObject.GetComponentInChildren<T>(); }
     }
 
     public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
-        public Transform parent { get; private set; }
+        Transform m_Parent;
+        public Transform parent { get { return m_Parent; } set { SetParent(value); } }
         public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
@@ -200,7 +207,7 @@ namespace UnityEngine
                 parent.children.Remove(this);
             else
                 GameObject.scene.Remove(gameObject);
-            parent = newParent;
+            m_Parent = newParent;
             if (parent != null)
                 parent.children.Add(this);
             else if (!gameObject.destroyed)
@@ -336,8 +343,9 @@ namespace UnityEngine
                 behaviour.started = true;
                 behaviour.Send("Start");
             }
-            foreach (var behaviour in behaviours.ToArray().Where(b => running(b) && b.started))
-                behaviour.Send("Update");
+            foreach (string message in new[] { "FixedUpdate", "Update" })
+                foreach (var behaviour in behaviours.ToArray().Where(b => running(b) && b.started))
+                    behaviour.Send(message);
             foreach (var behaviour in behaviours.ToArray().Where(b => b.gameObject.activeInHierarchy && !b.destroyed))
                 foreach (Coroutine coroutine in behaviour.coroutines.ToArray())
                 {
@@ -345,6 +353,7 @@ namespace UnityEngine
                     if (coroutine.done)
                         behaviour.coroutines.Remove(coroutine);
                 }
+            Animate(deltaTime);
             foreach (var behaviour in behaviours.ToArray().Where(b => running(b) && b.started))
                 behaviour.Send("LateUpdate");
         }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Experimental.Director;
 using CYBEVIO.Common;
-using ZendeTia.VREditor;
+using VritualLife.VREditor;
 
 
 namespace CYBEVIO.VLComponetToolKit

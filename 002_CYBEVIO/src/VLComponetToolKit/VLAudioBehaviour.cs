@@ -1,6 +1,6 @@
 using UnityEngine;
 using CYBEVIO.Common;
-using ZendeTia.VREditor;
+using VritualLife.VREditor;
 
 namespace CYBEVIO.VLComponetToolKit
 {
@@ -16,7 +16,7 @@ namespace CYBEVIO.VLComponetToolKit
         AudioSource m_AudioSource;
         AudioClip m_AudioClip;
 
-        public override ZendeTia.VREditor.NdAssetData LoadRes()
+        public override VritualLife.VREditor.NdAssetData LoadRes()
         {
             return base.LoadRes();
         }

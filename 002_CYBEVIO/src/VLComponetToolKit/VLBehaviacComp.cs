@@ -5,7 +5,7 @@ using CYBEVIO;
 using CYBEVIO.VREditor;
 using CYBEVIO.Common;
 using VLEngine;
-using ZendeTia.VREditor;
+using VritualLife.VREditor;
 using VLEngine.Attribute;
 
 namespace CYBEVIO.VLComponetToolKit

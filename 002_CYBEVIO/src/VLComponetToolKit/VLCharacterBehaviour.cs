@@ -4,7 +4,7 @@ using CYBEVIO.VLHotFixFramework.Common;
 using CYBEVIO.HotFixFramework;
 using CYBEVIO.VREditor;
 using UModule.CharacterEditor;
-using ZendeTia.VREditor;
+using VritualLife.VREditor;
 
 namespace CYBEVIO.VLComponetToolKit
 {
@@ -40,7 +40,7 @@ namespace CYBEVIO.VLComponetToolKit
             }
         }
 
-        public override ZendeTia.VREditor.NdAssetData LoadRes()
+        public override VritualLife.VREditor.NdAssetData LoadRes()
         {
             // Creates a holder object under this one, reset to identity, so the role sits at this
             // object's origin.
@@ -50,7 +50,7 @@ namespace CYBEVIO.VLComponetToolKit
             m_resGameObject.transform.localRotation=Quaternion.identity;
             m_resGameObject.transform.localScale=Vector3.one;
 
-            ZendeTia.VREditor.NdAssetData nadAssetData = new ZendeTia.VREditor.NdAssetData(m_resId, ZendeTia.VREditor.ResType.RT_HUMAN);
+            VritualLife.VREditor.NdAssetData nadAssetData = new VritualLife.VREditor.NdAssetData(m_resId, VritualLife.VREditor.ResType.RT_HUMAN);
             // The callback reports completion through resLoadFinish on failure as well, so
             // listeners are always notified.
             CYBEVIO.VREditor.RoleEditorWrap.CreatebyAvatarConfigXmlID(m_resId, delegate (GameObject goRole, bool bSucess)

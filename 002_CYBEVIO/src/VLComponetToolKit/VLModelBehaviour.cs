@@ -1,7 +1,7 @@
 using UnityEngine;
 using CYBEVIO.Common;
 using CYBEVIO.VREditor;
-using ZendeTia.VREditor;
+using VritualLife.VREditor;
 
 namespace CYBEVIO.VLComponetToolKit
 {

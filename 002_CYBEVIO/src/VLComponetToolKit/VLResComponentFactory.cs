@@ -13,7 +13,7 @@ namespace CYBEVIO.VLComponetToolKit
         /// <param name="go"></param>
         /// <param name="resType"></param>
         /// <returns></returns>
-        public static VLEngine.VLResBehaviour AddResComponent(VLEngine.VLGameObject go, ZendeTia.VREditor.ResType resType)
+        public static VLEngine.VLResBehaviour AddResComponent(VLEngine.VLGameObject go, VritualLife.VREditor.ResType resType)
         {
             // Returns null for a missing object; otherwise a component is always added.
             if (go == null)
@@ -21,36 +21,36 @@ namespace CYBEVIO.VLComponetToolKit
             VLEngine.VLResBehaviour retComp;
             switch (resType)
             {
-                case ZendeTia.VREditor.ResType.RT_MODEL:
+                case VritualLife.VREditor.ResType.RT_MODEL:
                     retComp=go.AddComponent<VLModelBehaviour>();
                     break;
-                case ZendeTia.VREditor.ResType.RT_SOUND:
+                case VritualLife.VREditor.ResType.RT_SOUND:
                     retComp = go.AddComponent<VLAudioBehaviour>();
                     break;
-                case ZendeTia.VREditor.ResType.RT_PPT:
+                case VritualLife.VREditor.ResType.RT_PPT:
                     retComp = go.AddComponent<VLPPTBehaviour>();
                     break;
-                case ZendeTia.VREditor.ResType.RT_MOVIE:
+                case VritualLife.VREditor.ResType.RT_MOVIE:
                     retComp = go.AddComponent<VLMovieBehaviour>();
                     break;
-                case ZendeTia.VREditor.ResType.RT_SKYBOX:
+                case VritualLife.VREditor.ResType.RT_SKYBOX:
                     retComp = go.AddComponent<VLSkyBoxBehaviour>();
                     break;
                 // Terrain data, terrain prefabs and panoramas all share the terrain behaviour.
-                case ZendeTia.VREditor.ResType.RT_TERRAINDATA:
-                case ZendeTia.VREditor.ResType.RT_TERRAINPREFAB:
-                case ZendeTia.VREditor.ResType.RT_PANORAMA:
+                case VritualLife.VREditor.ResType.RT_TERRAINDATA:
+                case VritualLife.VREditor.ResType.RT_TERRAINPREFAB:
+                case VritualLife.VREditor.ResType.RT_PANORAMA:
                     retComp = go.AddComponent<VLTerrainBehaviour>();
                     break;
-                case ZendeTia.VREditor.ResType.RT_PICTURE:
+                case VritualLife.VREditor.ResType.RT_PICTURE:
                     retComp = go.AddComponent<VLTextureBehaviour>();
                     break;
                 // Both human resource types use the character behaviour.
-                case ZendeTia.VREditor.ResType.RT_HUMAN:
-                case ZendeTia.VREditor.ResType.RT_HUMANBASE:
+                case VritualLife.VREditor.ResType.RT_HUMAN:
+                case VritualLife.VREditor.ResType.RT_HUMANBASE:
                     retComp = go.AddComponent<VLCharacterBehaviour>();
                     break;
-                case ZendeTia.VREditor.ResType.RT_MODEL_WITH_BONES:
+                case VritualLife.VREditor.ResType.RT_MODEL_WITH_BONES:
                     retComp = go.AddComponent<VLSkeletalModelBehaviour>();
                     break;
                 // Any type not listed falls back to the plain model behaviour.

@@ -6,7 +6,7 @@ using CYBEVIO.HotFixFramework;
 using CYBEVIO.VREditor;
 using VLEngine;
 using VLEngine.Attribute;
-using ZendeTia.VREditor;
+using VritualLife.VREditor;
 
 namespace CYBEVIO.VLComponetToolKit
 {

@@ -10,9 +10,9 @@ namespace CYBEVIO.VLComponetToolKit
     {
         GameObject m_goModel;
 
-        public override ZendeTia.VREditor.ResType GetResType()
+        public override VritualLife.VREditor.ResType GetResType()
         {
-            return ZendeTia.VREditor.ResType.RT_SKYBOX;
+            return VritualLife.VREditor.ResType.RT_SKYBOX;
         }
 
         /// <summary>

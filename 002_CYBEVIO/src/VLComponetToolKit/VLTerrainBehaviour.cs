@@ -16,9 +16,9 @@ namespace CYBEVIO.VLComponetToolKit
         {
         }
 
-        public override ZendeTia.VREditor.ResType GetResType()
+        public override VritualLife.VREditor.ResType GetResType()
         {
-            return ZendeTia.VREditor.ResType.RT_TERRAINDATA;
+            return VritualLife.VREditor.ResType.RT_TERRAINDATA;
         }
 
         public override void AssetInstance(object obj)

@@ -2,7 +2,7 @@ using CYBEVIO;
 using CYBEVIO.Common;
 using CYBEVIO.VREditor;
 using VLEngine.Attribute;
-using ZendeTia.VREditor;
+using VritualLife.VREditor;
 
 namespace CYBEVIO.VLComponetToolKit
 {

@@ -3,7 +3,7 @@ using CYBEVIO;
 using CYBEVIO.Common;
 using CYBEVIO.VREditor;
 using VLEngine.Attribute;
-using ZendeTia.VREditor;
+using VritualLife.VREditor;
 using VLEngine;
 
 namespace CYBEVIO.VLComponetToolKit
