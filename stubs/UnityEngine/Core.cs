@@ -100,6 +100,9 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (!components.Any(c => required.m_Type0.IsInstanceOfType(c)))
+                    AddComponent(required.m_Type0);
             var component = (Component)Activator.CreateInstance(type);
             component.gameObject = this;
             components.Add(component);
@@ -110,6 +113,17 @@ namespace UnityEngine
         public T GetComponent<T>() where T : class
         {
             return components.OfType<T>().FirstOrDefault();
+        }
+
+        public T GetComponentInParent<T>() where T : class
+        {
+            for (Transform node = transform; node != null; node = node.parent)
+            {
+                T found = node.gameObject.GetComponent<T>();
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
 
         public T GetComponentInChildren<T>() where T : class
@@ -169,10 +183,13 @@ namespace UnityEngine
         public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class { return gameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInChildren<T>() where T : class { return gameObject.GetComponentInChildren<T>(); }
+        public T GetComponentInParent<T>() where T : class { return gameObject.GetComponentInParent<T>(); }
     }
 
-    public class Transform : Component
+    public class Transform : Component, IEnumerable
     {
+        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+
         internal readonly List<Transform> children = new List<Transform>();
         Transform m_Parent;
         public Transform parent { get { return m_Parent; } set { SetParent(value); } }
@@ -284,6 +301,13 @@ namespace UnityEngine
         }
     }
 
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public class RequireComponent : Attribute
+    {
+        public Type m_Type0;
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+    }
+
     public class YieldInstruction { }
 
     public class WaitForSeconds : YieldInstruction
@@ -356,6 +380,14 @@ namespace UnityEngine
             Animate(deltaTime);
             foreach (var behaviour in behaviours.ToArray().Where(b => running(b) && b.started))
                 behaviour.Send("LateUpdate");
+            EndInputFrame();
+        }
+
+        /// <summary>Loads an empty scene: every root object not kept by DontDestroyOnLoad goes.</summary>
+        public static void LoadScene()
+        {
+            foreach (GameObject root in GameObject.scene.ToArray().Where(r => !r.keptOnLoad))
+                Object.Destroy(root);
         }
 
         /// <summary>Runs frames of deltaTime until the given seconds have passed.</summary>

@@ -37,8 +37,19 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
+    /// <summary>A perspective camera looking along its forward axis, seeing the whole screen.</summary>
     public class Camera : Behaviour
     {
+        public float fieldOfView { get; set; } = 60;
+
+        /// <summary>The ray from the camera through a screen point (pixels from the bottom left).</summary>
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            float tan = (float)System.Math.Tan(fieldOfView * System.Math.PI / 360);
+            float x = (2 * position.x / Screen.width - 1) * tan * Screen.width / Screen.height, y = (2 * position.y / Screen.height - 1) * tan;
+            return new Ray(transform.position, transform.rotation * new Vector3(x, y, 1));
+        }
+
         /// <summary>The first enabled camera in the scene.</summary>
         public static Camera main
         {
