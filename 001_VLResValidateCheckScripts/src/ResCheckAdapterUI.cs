@@ -37,6 +37,12 @@ namespace VLResValidateCheck.Scripts
         protected string lastResId;
         protected string curPath;
         protected string allGuids;
+
+        private void Start()
+        {
+            checkBtn.onClick.AddListener(() => FindMostLargestFile(src.text, des.text));
+            checkSingleAssetBtn.onClick.AddListener(() => StartCoroutine(CorFindSinleAssetSize(curPath)));
+        }
         
         
         
