@@ -12,7 +12,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public byte[] bytes { get; internal set; }
-        public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
     }
 
     /// <summary>Loads assets from the Resources folder beside the calling part's assembly.</summary>

@@ -267,15 +267,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        public void StopCoroutine(Coroutine coroutine)
-        {
-            coroutines.Remove(coroutine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            coroutines.Clear();
-        }
 
         internal void Added()
         {

@@ -35,7 +35,6 @@ namespace UnityEngine.UI
         {
             readonly List<Action> m_Listeners = new List<Action>();
             public void AddListener(Action call) { m_Listeners.Add(call); }
-            public void RemoveListener(Action call) { m_Listeners.Remove(call); }
             public void Invoke() { m_Listeners.ToArray().ToList().ForEach(call => call()); }
         }
 

@@ -122,7 +122,6 @@ namespace UnityEngine
     {
         internal static readonly bool[] buttons = new bool[3], previous = new bool[3];
         public static Vector3 mousePosition { get; internal set; }
-        public static bool GetMouseButton(int button) { return buttons[button]; }
         public static bool GetMouseButtonDown(int button) { return buttons[button] && !previous[button]; }
         public static bool GetMouseButtonUp(int button) { return !buttons[button] && previous[button]; }
     }

@@ -333,7 +333,6 @@ namespace CYBEVIO.VREditor
             // Only valid GUIDs are counted, so completion is judged against downloads actually
             // started. With three ids, one invalid, Success fires after the second callback.
             int amount = idList.FindAll(IsGuid).Count;
-            int nFinishCount = 0;
             foreach (var id in idList)
             {
                 if (!IsGuid(id))
@@ -344,9 +343,6 @@ namespace CYBEVIO.VREditor
                 // Every texture is downloaded as type Avatar, whatever part it belongs to.
                 NdDownloadCenter.instance.DownloadAssetByGuid(id, VritualLife.VREditor.ResType.Avatar, (obj, err, param) =>
                 {
-                    // Counted before the checks, so failed downloads also move the total towards
-                    // amount.
-                    nFinishCount += 1;
                     if (RequestResourceListFinish == null || param == null || param.obj == null)
                     {
                         if (RequestResourceListFinish != null)
