@@ -20,8 +20,8 @@ namespace DevTools.Tests
             string subKey = @"Software\DevToolsTest\" + id, ext = ".e" + id;
             using (var key = Registry.CurrentUser.CreateSubKey(subKey))
                 key.SetValue("InstallPath", exe);
-            foreach (string sub in new[] { "UserChoice", "OpenWithList", "OpenWithProgids" })
-                Registry.CurrentUser.CreateSubKey(FileExts + ext + @"\" + sub).Close();
+            // No UserChoice: nobody ever picked a default program for the extension.
+            Registry.CurrentUser.CreateSubKey(FileExts + ext + @"\OpenWithList").Close();
 
             var run = new ProgramRun().Run(ProgramRun.Built("RegToolExample.exe"), subKey, "InstallPath", exe, ext);
 

@@ -24,13 +24,13 @@ namespace DevTools.Tests
             string config = Path.Combine(root, "VR_Data", "StreamingAssets", "Config");
             Directory.CreateDirectory(config);
             File.WriteAllText(Path.Combine(config, "ShortcutNameConfig.txt"),
-                "OldProjectWindowTitle|旧名|OldPub|1.0\r\nNewProjectWindowTitle|新名|NewPub|2.0\r\n", Encoding.UTF8);
+                "OldProjectWindowTitle|旧名|OldPub|1.0|VR 旧名\r\nNewProjectWindowTitle|新名|NewPub|2.0|VR 新名\r\n", Encoding.UTF8);
             File.WriteAllText(Path.Combine(root, "version.dat"), "3.1\r\n");
             using (var key = Registry.CurrentUser.CreateSubKey(UserKey))
                 key.SetValue("valname", "旧名");
             using (var key = Registry.LocalMachine.CreateSubKey(MachineKey))
             {
-                key.SetValue("DisplayName", "旧名 V 1.0");
+                key.SetValue("DisplayName", "VR 旧名 V 1.0");
                 key.SetValue("DisplayVersion", "1.0");
                 key.SetValue("Publisher", "OldPub");
             }
@@ -56,7 +56,7 @@ namespace DevTools.Tests
                 Assert.Equal("新名", key.GetValue("valname"));
             using (var key = Registry.LocalMachine.OpenSubKey(MachineKey))
             {
-                Assert.Equal("新名 V 3.1", key.GetValue("DisplayName"));
+                Assert.Equal("VR 新名 V 3.1", key.GetValue("DisplayName"));
                 Assert.Equal("2.0", key.GetValue("DisplayVersion"));
                 Assert.Equal("NewPub", key.GetValue("Publisher"));
             }
@@ -74,7 +74,7 @@ namespace DevTools.Tests
             using (var key = Registry.CurrentUser.OpenSubKey(UserKey))
                 Assert.Equal("旧名", key.GetValue("valname"));
             using (var key = Registry.LocalMachine.OpenSubKey(MachineKey))
-                Assert.Equal("旧名 V 1.0", key.GetValue("DisplayName"));
+                Assert.Equal("VR 旧名 V 1.0", key.GetValue("DisplayName"));
         }
     }
 }

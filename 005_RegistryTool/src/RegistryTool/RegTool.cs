@@ -143,11 +143,10 @@ namespace RegistryTool
 
             try
             {
-                // Deletions run in order inside one try; if any one throws, the later ones and the
-                // shell notification are skipped.
-                Registry.CurrentUser.DeleteSubKey(subKeyTemp0);
-                Registry.CurrentUser.DeleteSubKey(subKeyTemp01);
-                Registry.CurrentUser.DeleteSubKey(subKeyTemp02);
+                // A missing key is skipped, so the other lists and the shell notification still run.
+                Registry.CurrentUser.DeleteSubKey(subKeyTemp0, false);
+                Registry.CurrentUser.DeleteSubKey(subKeyTemp01, false);
+                Registry.CurrentUser.DeleteSubKey(subKeyTemp02, false);
 
                 // SHCNE_ASSOCCHANGED with no items tells Explorer associations changed so it
                 // refreshes icons and open-with choices.

@@ -69,9 +69,10 @@ namespace UpdateShortcutName
                 //修改DisplayName
                 string version = GetVRLifeVersion();
                 string oldDisplayName = machineRegistryKey.GetValue(DisplayName).ToString();
-                // Keeps only the text before the first 'V', e.g. "Foo V 1.2" becomes "Foo"; with
-                // no 'V' IndexOf gives -1, Substring throws and no value is changed.
-                oldDisplayName = oldDisplayName.Substring(0, oldDisplayName.IndexOf('V')).Trim();
+                // Keeps the text before the last " V ", e.g. "VR Foo V 1.2" becomes "VR Foo"; without it,
+                // the text before the first 'V'; with no 'V' Substring throws and no value is changed.
+                int versionAt = oldDisplayName.LastIndexOf(" V ");
+                oldDisplayName = oldDisplayName.Substring(0, versionAt >= 0 ? versionAt : oldDisplayName.IndexOf('V')).Trim();
                 string newDisplayName = ShortcutManager.Instance.GetNewNameByOldName(oldDisplayName);
                 // DisplayName is rewritten only when both a version and a mapped name exist,
                 // giving "NewName V 1.2".
