@@ -41,7 +41,7 @@ namespace VLResValidateCheck.Scripts
         private void Start()
         {
             checkBtn.onClick.AddListener(() => FindMostLargestFile(src.text, des.text));
-            checkSingleAssetBtn.onClick.AddListener(() => StartCoroutine(CorFindSinleAssetSize(curPath)));
+            checkSingleAssetBtn.onClick.AddListener(() => StartCoroutine(CorFindSinleAssetSize(curPath = src.text)));
         }
         
         

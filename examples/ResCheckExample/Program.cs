@@ -4,8 +4,10 @@ using UnityEngine.UI;
 using VLResValidateCheck.Scripts;
 
 // Does the engine's part for the resource check: builds its panel, fills in the source and
-// destination folders and presses the check button.
+// destination folders and presses the check button, or fills in one asset and presses the
+// single-asset button.
 //   ResCheckExample <source folder> <destination folder>
+//   ResCheckExample <asset file>
 class Program
 {
     static void Main(string[] args)
@@ -21,6 +23,12 @@ class Program
         Host.Frame();
 
         panel.src.text = args[0];
+        if (args.Length == 1)
+        {
+            panel.checkSingleAssetBtn.onClick.Invoke();
+            Console.WriteLine(panel.singleAssetTips.text);
+            return;
+        }
         panel.des.text = args[1];
         panel.checkBtn.onClick.Invoke();
         Console.WriteLine(panel.tips.text);

@@ -9,15 +9,9 @@ namespace DevTools.Tests
 {
     public class ResCheckTests
     {
-        /// <summary>The check's panel as a scene would hold it, with the asset the user picked.</summary>
-        class CheckPanel : ResCheckAdapterUI
+        static ResCheckAdapterUI Panel(string src = "", string des = "")
         {
-            public string AssetPath { set { curPath = value; } }
-        }
-
-        static CheckPanel Panel(string src = "", string des = "")
-        {
-            var panel = new GameObject("Panel").AddComponent<CheckPanel>();
+            var panel = new GameObject("Panel").AddComponent<ResCheckAdapterUI>();
             panel.src = new GameObject("src").AddComponent<Text>();
             panel.src.text = src;
             panel.des = new GameObject("des").AddComponent<Text>();
@@ -54,11 +48,11 @@ namespace DevTools.Tests
             string plain = File(assets, "Prefabs/plain.prefab", 1024 * 1024, "m_Material: {guid: 33333333333333333333333333333333}\n");
 
             var panel = Panel();
-            panel.AssetPath = walled;
+            panel.src.text = walled;
             panel.checkSingleAssetBtn.onClick.Invoke();
             Assert.Equal("该资源有超过2MB的依赖文件 文件名:" + big + "大小:3.0MB", panel.singleAssetTips.text);
 
-            panel.AssetPath = plain;
+            panel.src.text = plain;
             panel.checkSingleAssetBtn.onClick.Invoke();
             Assert.Equal("该资源总大小1.5MB", panel.singleAssetTips.text);
         }
