@@ -128,9 +128,8 @@ namespace VLDownloadClient
             {
                 return;
             }
-            // A URL already in the dictionary is ignored; a URL that is only waiting in the queue
-            // is not checked, so it can be queued twice.
-            if (AllDownloadDic.ContainsKey(downloadData.Url))
+            // A URL already in the dictionary or still waiting in the queue is ignored.
+            if (AllDownloadDic.ContainsKey(downloadData.Url) || DownloadQuene.Exists(d => d.Url == downloadData.Url))
             {
                 return;
             }

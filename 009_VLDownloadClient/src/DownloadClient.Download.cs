@@ -93,6 +93,12 @@ namespace VLDownloadClient
                     }
                 }
             }
+            // A connection cut before Content-Length has arrived is a failed attempt; the retry
+            // resumes from the break point.
+            if (data.DownloadedSize < data.FileSize)
+            {
+                throw new IOException("The connection ended at " + data.DownloadedSize + " of " + data.FileSize + " bytes.");
+            }
         }
     }
 }

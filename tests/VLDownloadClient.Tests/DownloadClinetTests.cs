@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using VLDownloadClient;
@@ -52,6 +55,9 @@ namespace DevTools.Tests
             var client = NewClient();
             var tasks = Enumerable.Range(0, 5).Select(i => Task(m_Servers.Slow, "queued.bin?" + i)).ToList();
             tasks.ForEach(client.AddDownloadTask);
+            var waiting = new DownloadData(tasks[4].Url, Path.Combine(m_Local, "waiting.bin"));
+            client.AddDownloadTask(waiting);
+            Assert.Null(waiting.ErrorMessage);
 
             for (int frame = 1; frame <= 4; frame++)
             {
@@ -67,6 +73,49 @@ namespace DevTools.Tests
             FramesUntil(() => tasks.All(Ended));
             Assert.All(tasks, t => Assert.Equal(DownloadStatus.Success, t.Status));
             Assert.False(File.Exists(again.LocalPath));
+            Assert.False(File.Exists(waiting.LocalPath));
+        }
+
+        [Fact]
+        public void ACutTransferIsRetriedFromItsBreakPoint()
+        {
+            // Sends at most 400 bytes of a 1,000-byte file a connection, then closes it.
+            var bytes = new byte[1000];
+            new Random(1).NextBytes(bytes);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var ranges = new List<string>();
+            new Thread(() =>
+            {
+                for (int i = 0; i < 3; i++)
+                {
+                    using (TcpClient peer = listener.AcceptTcpClient())
+                    using (var reader = new StreamReader(peer.GetStream()))
+                    {
+                        int start = 0;
+                        for (string line; (line = reader.ReadLine()) != ""; )
+                        {
+                            if (line.StartsWith("Range: bytes="))
+                                start = int.Parse(line.Substring(13).TrimEnd('-'));
+                        }
+                        ranges.Add(start + "-");
+                        string head = (start > 0 ? "HTTP/1.1 206 Partial Content\r\n" : "HTTP/1.1 200 OK\r\n")
+                            + "Content-Length: " + (bytes.Length - start) + "\r\nConnection: close\r\n\r\n";
+                        peer.GetStream().Write(System.Text.Encoding.ASCII.GetBytes(head), 0, head.Length);
+                        peer.GetStream().Write(bytes, start, Math.Min(400, bytes.Length - start));
+                    }
+                }
+                listener.Stop();
+            }) { IsBackground = true }.Start();
+            var client = NewClient();
+            var task = Task("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/", "cut.bin");
+            client.AddDownloadTask(task);
+
+            FramesUntil(() => Ended(task));
+
+            Assert.Equal(DownloadStatus.Success, task.Status);
+            Assert.Equal(new[] { "0-", "400-", "800-" }, ranges);
+            Assert.Equal(bytes, File.ReadAllBytes(task.LocalPath));
         }
 
         [Fact]
