@@ -70,11 +70,12 @@ namespace DevTools.Tests
 
                 Assert.True(wire.GetComponent<LineAction>().enabled);
                 Assert.NotNull(wire.GetComponent<MoveableObject>());
-                var terminal = new GameObject("terminal").transform;
+                var terminal = CircuitLab.Box("terminal", new Vector3(5, 0, 0), SE_PubDef.defaultLayer, Vector3.one);
                 NDLineLeap leap = Nodes(wire)[0].GetComponent<NDLineLeap>();
-                leap.Absorb(terminal);
+                leap.OnTriggerEnter(terminal);
+                Assert.Equal(new Vector3(5, 0, 0), leap.transform.position);
                 Assert.Null(wire.GetComponent<MoveableObject>());
-                leap.Detach(terminal);
+                leap.OnTriggerExit(terminal);
                 Assert.NotNull(wire.GetComponent<MoveableObject>());
 
                 var battery = new GameObject("Battery").AddComponent<ElectricScObject>();

@@ -116,24 +116,25 @@ namespace VLElectricity
     }
 
     /// <summary>
-    /// Snaps a wire's node onto a terminal, linking the wire to it, or takes it off again.
+    /// Snaps a wire's node onto a terminal when its collider meets the terminal's, linking the
+    /// wire to it, and takes it off again when they part.
     /// </summary>
     public class NDLineLeap : MonoBehaviour
     {
         public Action<EleLine> LeapAbsorbAction;
 
-        public void Absorb(Transform terminal)
+        public void OnTriggerEnter(Collider other)
         {
             EleLine line = GetComponentInParent<EleLine>();
-            transform.position = terminal.position;
-            line.connectLinks.Add(terminal);
+            transform.position = other.transform.position;
+            line.connectLinks.Add(other.transform);
             LeapAbsorbAction?.Invoke(line);
         }
 
-        public void Detach(Transform terminal)
+        public void OnTriggerExit(Collider other)
         {
             EleLine line = GetComponentInParent<EleLine>();
-            line.connectLinks.Remove(terminal);
+            line.connectLinks.Remove(other.transform);
             LeapAbsorbAction?.Invoke(line);
         }
     }
