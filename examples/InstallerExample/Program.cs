@@ -15,6 +15,7 @@ class Program
         Console.WriteLine("languages: " + string.Join(", ", Localization.GetAllLangs()));
         Localization.CurRegion = args.Length > 0 ? args[0] : null;
         Console.WriteLine(Localization.AppName + ": " + Localization.WelcomeText);
-        Console.WriteLine(Localization.DiskSpace + " " + TelretiaTool.GetDiskRequiredStr());
+        // DiskSpace holds the label of the required size, then the label of the free space.
+        Console.WriteLine(Localization.DiskSpace.Split(' ')[0] + " " + TelretiaTool.GetDiskRequiredStr());
     }
 }

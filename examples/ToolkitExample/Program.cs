@@ -23,6 +23,11 @@ class Program
         behaviour.LoadRes();
         Host.Run(0.2f);
         var model = (GameObject)behaviour.GetResObj();
+        if (model == null)
+        {
+            Console.WriteLine("  the resource center found nothing for " + id);
+            return;
+        }
         foreach (Transform part in model.GetComponentsInChildren<Transform>())
             Console.WriteLine("  " + part.gameObject.name + " layer " + part.gameObject.layer);
         var player = model.GetComponent<PlayAnimation>();

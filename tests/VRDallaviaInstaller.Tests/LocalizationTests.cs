@@ -7,7 +7,9 @@ using Xunit;
 
 namespace DevTools.Tests
 {
-    // Localization is static: its tests share one class so that they never run at the same time.
+    // Localization is static: its tests share one class so that they never run at the same time,
+    // and one collection with the tests that move Config/InstallInfo.ini away.
+    [Collection("Installer Config")]
     public class LocalizationTests
     {
         [Fact]
@@ -89,7 +91,7 @@ namespace DevTools.Tests
             var run = new ProgramRun().Run(ProgramRun.Built("InstallerExample.exe"), "United States");
 
             Assert.Equal("regions: 中国, United States\nlanguages: 简体中文, English\nlanguage: en-US\nregion: United States\n"
-                + "VR Life Internal: Welcome to the VR Life Internal setup wizard!\nRequired:                    Available: 1.5 G\n", run.Output);
+                + "VR Life Internal: Welcome to the VR Life Internal setup wizard!\nRequired: 1.5 G\n", run.Output);
         }
     }
 }

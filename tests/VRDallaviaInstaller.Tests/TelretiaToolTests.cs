@@ -7,6 +7,7 @@ using Xunit;
 
 namespace DevTools.Tests
 {
+    [Collection("Installer Config")]
     public class TelretiaToolTests
     {
         static string NewFile(string content = null)
