@@ -76,7 +76,9 @@ namespace VLDownloadClient
                         {
                             string[] fields = line.Split('\t');
                             if (fields.Length == 3)
+                            {
                                 m_Records[fields[0]] = new ResumeData { Url = fields[0], BreakPoint = long.Parse(fields[1]), FileSize = long.Parse(fields[2]) };
+                            }
                         }
                     }
                 }
@@ -110,15 +112,19 @@ namespace VLDownloadClient
             lock (m_Locker)
             {
                 if (Records.Remove(url))
+                {
                     Save();
+                }
             }
         }
 
         private void Save()
         {
-            var lines = new List<string>();
+            List<string> lines = new List<string>();
             foreach (ResumeData data in m_Records.Values)
+            {
                 lines.Add(data.Url + "\t" + data.BreakPoint + "\t" + data.FileSize);
+            }
             File.WriteAllLines(ResumeFilePath, lines);
         }
     }

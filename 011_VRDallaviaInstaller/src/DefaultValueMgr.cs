@@ -12,11 +12,6 @@ namespace VR_Dallavia_Installer
             {
                 case DefaultKey.Language: return "zh-CN";
                 case DefaultKey.Region: return "CN";
-                case DefaultKey.InstallFolderName: return "VR Dallavia";
-                case DefaultKey.CacheMinSize: return "10737418240";
-                case DefaultKey.CacheFolderName: return "VRCache";
-                case DefaultKey.LanguageConfigPath: return "Config/Language.ini";
-                case DefaultKey.InstallConfigPath: return "Config/InstallInfo.ini";
                 default: return null;
             }
         }

@@ -1,6 +1,6 @@
 // Stand-in for the avatar editor module (UModule.CharacterEditor). It builds a role from an avatar
 // XML configuration by asking the host's BaseAssetManager for each of its items, one a frame, and
-// plays the part of the Director prefab: once a "Director" object is in the scene, it holds the
+// plays the part of the Director prefab: once its copy "Director(Clone)" is in the scene, it holds the
 // "AvatarEditor" script player with its "Model" object.
 using System.Collections.Generic;
 using System.Linq;
@@ -182,7 +182,7 @@ namespace UModule.CharacterEditor
         public ScriptPlayer GetScriptPlayer(string name)
         {
             ScriptPlayer player = ScriptPlayer.players.FirstOrDefault(p => p && p.gameObject.name == name);
-            GameObject director = GameObject.Find("Director(Clone)") ?? GameObject.Find("Director");
+            GameObject director = GameObject.Find("Director(Clone)");
             if (player == null && director != null && name == "AvatarEditor")
             {
                 var avatarEditor = new GameObject(name);

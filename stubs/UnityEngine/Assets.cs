@@ -9,10 +9,7 @@ namespace UnityEngine
     public class Texture2D : Texture { }
     public class Sprite : Object { }
 
-    public class TextAsset : Object
-    {
-        public byte[] bytes { get; internal set; }
-    }
+    public class TextAsset : Object { }
 
     /// <summary>Loads assets from the Resources folder beside the calling part's assembly.</summary>
     public static class Resources
@@ -35,7 +32,7 @@ namespace UnityEngine
         /// its path ("a/b") and any of layer=N, renderer=SHADER, skybox=SHADER and animator. An
         /// .anim is an AnimationClip whose length in seconds is the file's text, a .wav or .ogg an
         /// AudioClip, a .mat a Material whose shader name is the text; any other file is a
-        /// TextAsset with its bytes.
+        /// TextAsset.
         /// </summary>
         public static Object LoadAsset(string file)
         {
@@ -56,7 +53,7 @@ namespace UnityEngine
                 case ".mat":
                     return new Material(new Shader { name = text }) { name = name };
                 default:
-                    return new TextAsset { name = name, bytes = File.ReadAllBytes(file) };
+                    return new TextAsset { name = name };
             }
         }
 
@@ -91,7 +88,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
     }
 }

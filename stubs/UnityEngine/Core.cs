@@ -20,15 +20,10 @@ namespace UnityEngine
         /// <summary>Copies a GameObject with its components and children (or a component's object).</summary>
         public static T Instantiate<T>(T original) where T : Object
         {
-            return Instantiate(original, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)
                 return (T)original.Clone();
-            GameObject copy = source.Copy(parent);
+            GameObject copy = source.Copy(null);
             copy.name = source.name + "(Clone)";
             return original is GameObject ? copy as T : copy.components[source.components.IndexOf(original as Component)] as T;
         }
@@ -196,7 +191,6 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
-        public int childCount { get { return children.Count; } }
 
         public Vector3 position
         {
@@ -236,7 +230,6 @@ namespace UnityEngine
             }
         }
 
-        public Transform GetChild(int index) { return children[index]; }
 
         public Transform Find(string childName) { return children.FirstOrDefault(c => c.gameObject.name == childName); }
 

@@ -6,10 +6,7 @@ using System.Linq;
 
 namespace UnityEngine.EventSystems
 {
-    public class PointerEventData
-    {
-        public Vector3 position;
-    }
+    public class PointerEventData { }
 
     public interface IEventSystemHandler { }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
@@ -18,7 +15,7 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    /// <summary>Lets pointer events reach colliders seen by its camera while enabled.</summary>
+    /// <summary>The camera's raycaster for pointer events: a component that the parts only switch on and off.</summary>
     public class PhysicsRaycaster : MonoBehaviour { }
 }
 

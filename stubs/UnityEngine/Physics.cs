@@ -16,7 +16,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public Vector3 center { get; set; }
 
         /// <summary>The distance along the ray to where it enters the shape, or -1.</summary>
         internal abstract float Hit(Ray ray);
@@ -29,7 +28,7 @@ namespace UnityEngine
 
         internal override float Hit(Ray ray)
         {
-            Vector3 half = Vector3.Scale(size, transform.lossyScale) / 2, middle = transform.position + center;
+            Vector3 half = Vector3.Scale(size, transform.lossyScale) / 2, middle = transform.position;
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
             float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
             float[] lo = { middle.x - half.x, middle.y - half.y, middle.z - half.z }, hi = { middle.x + half.x, middle.y + half.y, middle.z + half.z };
@@ -57,7 +56,7 @@ namespace UnityEngine
         {
             Vector3 scale = transform.lossyScale;
             float r = radius * Math.Max(Math.Abs(scale.x), Math.Max(Math.Abs(scale.y), Math.Abs(scale.z)));
-            Vector3 m = ray.origin - (transform.position + center);
+            Vector3 m = ray.origin - transform.position;
             float b = m.x * ray.direction.x + m.y * ray.direction.y + m.z * ray.direction.z, c = m.magnitude * m.magnitude - r * r;
             float disc = b * b - c;
             if (disc < 0)
