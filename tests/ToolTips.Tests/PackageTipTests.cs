@@ -32,7 +32,7 @@ namespace DevTools.Tests
                 int alphaY = x.Window("【Alpha】生成中……")[1];
                 x.Window("取消");
                 int oneRow = FormHeight(x);
-                Assert.Equal("#FF0000", x.Pixel(8, 12));
+                Assert.Equal("#808080", x.Pixel(8, 12));
 
                 // The window grows upwards from the bottom of the screen, a row of 32 px at a time.
                 packager.Write(Package("g2", "BetaGammaDelta", Finished));
@@ -53,7 +53,7 @@ namespace DevTools.Tests
                 packager.Write(Package("g2", "BetaGammaDelta", Finished, true));
                 packager.Write(Package("g1", "Alpha", Finished, true));
                 packager.Write(Package("g3", "Gamma", Finished, true));
-                XDisplay.Until(() => x.Pixel(8, 12) == "#00FF00", "the complete icon");
+                XDisplay.Until(() => x.Pixel(8, 12) == "#FFFFFF", "the complete icon");
             }
         }
 
@@ -70,9 +70,7 @@ namespace DevTools.Tests
                 int[] open = x.Window("打开文件位置");
                 x.Click(open[0] + 8, open[1] + 12);
                 XDisplay.Until(() => File.Exists(packager.ExplorerLog), "Explorer");
-                // ToolTips asks for "/select,/tmp/out\Apk1.apk"; Mono splits an argument string the
-                // shell's way, so Explorer receives it without the backslash.
-                Assert.Equal("/select,/tmp/outApk1.apk\n", File.ReadAllText(packager.ExplorerLog));
+                Assert.Equal("/select,/tmp/out/Apk1.apk\n", File.ReadAllText(packager.ExplorerLog));
 
                 int[] rebuild = x.Window("重新生成");
                 x.Click(rebuild[0] + 8, rebuild[1] + 12);

@@ -8,8 +8,8 @@ using Newtonsoft.Json.Linq;
 namespace DevTools.Tests
 {
     /// <summary>
-    /// The packaging tool stand-in (stubs/ApkPackager) starting a copy of ToolTips, whose image
-    /// folder holds a red dl.ico and a green complete.ico.
+    /// The packaging tool stand-in (stubs/ApkPackager) starting ToolTips with the tray icons it
+    /// ships: a grey dl.ico and a white complete.ico.
     /// </summary>
     public class Packager : IDisposable
     {
@@ -19,14 +19,7 @@ namespace DevTools.Tests
 
         public Packager(XDisplay display)
         {
-            string dir = ProgramRun.NewFolder();
-            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll").Concat(new[] { ProgramRun.Built("ToolTips.exe") }))
-                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-            Directory.CreateDirectory(Path.Combine(dir, "image"));
-            display.Run("convert", "-size 16x16 xc:red " + Path.Combine(dir, "image", "dl.ico"));
-            display.Run("convert", "-size 16x16 xc:lime " + Path.Combine(dir, "image", "complete.ico"));
-
-            var info = new ProcessStartInfo("mono", $"\"{ProgramRun.Built("ApkPackager.exe")}\" \"{Path.Combine(dir, "ToolTips.exe")}\"")
+            var info = new ProcessStartInfo("mono", $"\"{ProgramRun.Built("ApkPackager.exe")}\" \"{ProgramRun.Built("ToolTips.exe")}\"")
             {
                 UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true,
                 StandardOutputEncoding = System.Text.Encoding.UTF8,
