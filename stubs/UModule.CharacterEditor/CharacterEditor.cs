@@ -1,7 +1,7 @@
 // Stand-in for the avatar editor module (UModule.CharacterEditor). It builds a role from an avatar
 // XML configuration by asking the host's BaseAssetManager for each of its items, one a frame, and
-// plays the part of the Director prefab: once its copy "Director(Clone)" is in the scene, it holds the
-// "AvatarEditor" script player with its "Model" object.
+// plays the part of the Director prefab: once its copy "Director(Clone)" is in the scene, it holds
+// the "AvatarEditor" script player with its "Model" object.
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;

@@ -230,7 +230,6 @@ namespace UnityEngine
             }
         }
 
-
         public Transform Find(string childName) { return children.FirstOrDefault(c => c.gameObject.name == childName); }
 
         internal void CopyPlacement(Transform other)

@@ -15,7 +15,7 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    /// <summary>The camera's raycaster for pointer events: a component that the parts only switch on and off.</summary>
+    /// <summary>The camera's raycaster for pointer events; the parts only switch it on and off.</summary>
     public class PhysicsRaycaster : MonoBehaviour { }
 }
 

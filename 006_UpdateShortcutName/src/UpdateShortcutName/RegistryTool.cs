@@ -69,8 +69,9 @@ namespace UpdateShortcutName
                 //修改DisplayName
                 string version = GetVRLifeVersion();
                 string oldDisplayName = machineRegistryKey.GetValue(DisplayName).ToString();
-                // Keeps the text before the last " V ", e.g. "VR Foo V 1.2" becomes "VR Foo"; without it,
-                // the text before the first 'V'; with no 'V' Substring throws and no value is changed.
+                // Keeps the text before the last " V ", e.g. "VR Foo V 1.2" becomes "VR Foo";
+                // without it, the text before the first 'V'; with no 'V' Substring throws and no
+                // value is changed.
                 int versionAt = oldDisplayName.LastIndexOf(" V ");
                 oldDisplayName = oldDisplayName.Substring(0, versionAt >= 0 ? versionAt : oldDisplayName.IndexOf('V')).Trim();
                 string newDisplayName = ShortcutManager.Instance.GetNewNameByOldName(oldDisplayName);
