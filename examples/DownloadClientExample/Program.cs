@@ -6,7 +6,7 @@ using UnityEngine;
 using VLDownloadClient;
 
 // Does the engine's part for the download client: puts it on an object, queues the downloads and
-// runs frames until every one has ended.
+// runs frames until every one has ended. Each URL is handed on once.
 //   DownloadClientExample <folder> <url> [url ...]
 class Program
 {
@@ -14,7 +14,7 @@ class Program
     {
         var client = new GameObject("DownloadClient").AddComponent<DownloadClinet>();
         client.OpenSpeedCalculate = true;
-        var tasks = args.Skip(1).Select(url => new DownloadData(url, System.IO.Path.Combine(args[0], System.IO.Path.GetFileName(new Uri(url).AbsolutePath)))).ToList();
+        var tasks = args.Skip(1).Distinct().Select(url => new DownloadData(url, System.IO.Path.Combine(args[0], System.IO.Path.GetFileName(new Uri(url).AbsolutePath)))).ToList();
         tasks.ForEach(client.AddDownloadTask);
 
         while (tasks.Any(t => t.Status == DownloadStatus.Waiting || t.Status == DownloadStatus.Downloading))
