@@ -112,7 +112,7 @@ public class TelretiaIniWriter : TelretiaIniBase
     {
         StringBuilder nativeStr = new StringBuilder();
         string s = string.Format("{0}={1}", key, value);
-        nativeStr.AppendLine();
+        nativeStr.Append(c_lineSplit);
         nativeStr.Append(s);
         // Steps back over trailing CR and LF so the new line follows the section's last non-empty
         // line.
@@ -133,9 +133,9 @@ public class TelretiaIniWriter : TelretiaIniBase
         string str = string.Format("{0}={1}", key, value);
         if (!string.IsNullOrEmpty(m_MainContent))
         {
-            strBuilder.AppendLine();
+            strBuilder.Append(c_lineSplit);
         }
-        strBuilder.AppendLine(node);
+        strBuilder.Append(node + c_lineSplit);
         strBuilder.Append(str);
         m_MainContent = strBuilder.ToString();
         WriteToFile();

@@ -70,9 +70,9 @@ public class VL_Channel
             // The file is read only while name is empty or id is -1. After a successful read,
             // later calls return true from the cache.
             TelretiaIniReader reader = new TelretiaIniReader(s_ChannelConfigPath);
-            // A missing or unparsable ChannelId makes TryParse store 0, not -1, so it passes the
-            // id check below.
-            int.TryParse(reader.ReadValue("Channel", "ChannelId"), out chaInfo.id);
+            // A missing or unparsable ChannelId leaves the id at -1, so the id check below fails.
+            if (!int.TryParse(reader.ReadValue("Channel", "ChannelId"), out chaInfo.id))
+                chaInfo.id = -1;
             chaInfo.name = reader.ReadValue("Channel", "ChannelName");
             chaInfo.appKey = reader.ReadValue("Channel", "ChannelAppKey");
             bool.TryParse(reader.ReadValue("Channel", "ChannelIsDebug"), out chaInfo.isDebug);

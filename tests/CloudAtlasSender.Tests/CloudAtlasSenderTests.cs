@@ -73,7 +73,7 @@ namespace DevTools.Tests
         [Fact]
         public void WithoutAChannelNoEventReachesTheSdkButReleaseRuns()
         {
-            foreach (string ini in new[] { null, Ini("") })
+            foreach (string ini in new[] { null, Ini(""), Ini("Store").Replace("ChannelId=3", "ChannelId=x") })
             {
                 var run = Send(ini, out string exeDir, out string logDir, "E3003", "x");
 
@@ -81,6 +81,18 @@ namespace DevTools.Tests
                 Assert.Contains("Channel config can't find", Log(logDir));
                 Assert.Equal(0, run.ExitCode);
             }
+        }
+
+        [Fact]
+        public void TheIniWriterAddsLinesTheReaderFindsAgain()
+        {
+            string path = Path.Combine(ProgramRun.NewFolder(), "Channel.ini");
+            var writer = new TelretiaIniWriter(path);
+            writer.WriteValue("Channel", "ChannelId", "3");
+            writer.WriteValue("Channel", "ChannelName", "Store");
+
+            Assert.Equal("[Channel]\r\nChannelId=3\r\nChannelName=Store", File.ReadAllText(path));
+            Assert.Equal("Store", new TelretiaIniReader(path).ReadValue("Channel", "ChannelName"));
         }
     }
 }
