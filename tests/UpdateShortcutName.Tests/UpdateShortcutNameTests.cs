@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text;
 using Microsoft.Win32;
 using Xunit;
@@ -37,12 +38,15 @@ namespace DevTools.Tests
             return run;
         }
 
-        [Fact]
-        public void RenamesTheShortcutsAndRewritesDeleteInfoAndTheRegistry()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void RenamesTheShortcutsAndRewritesDeleteInfoAndTheRegistry(bool utf16)
         {
             var run = Prepare(out string desktop, out string startMenu);
             string root = run.WorkingDirectory, deleteInfo = Path.Combine(root, "DeleteInfo.db");
-            File.WriteAllText(deleteInfo, "Desktop=" + desktop + "\r\nStartmenu=" + startMenu + "\r\n", new UTF8Encoding(false));
+            Encoding encoding = utf16 ? Encoding.Unicode : new UTF8Encoding(false);
+            File.WriteAllText(deleteInfo, "Desktop=" + desktop + "\r\nStartmenu=" + startMenu + "\r\n", encoding);
 
             run.Run(ProgramRun.Built("UpdateShortcutName.exe"));
 
@@ -51,7 +55,8 @@ namespace DevTools.Tests
             Assert.False(File.Exists(desktop));
             Assert.True(File.Exists(Path.Combine(newStartMenu, "新名.lnk")));
             Assert.True(File.Exists(Path.Combine(newStartMenu, "卸载新名.lnk")));
-            Assert.Equal("Desktop=" + newDesktop + "\r\nStartmenu=" + newStartMenu + "\r\n", File.ReadAllText(deleteInfo, Encoding.UTF8));
+            Assert.Equal("Desktop=" + newDesktop + "\r\nStartmenu=" + newStartMenu + "\r\n", File.ReadAllText(deleteInfo, encoding));
+            Assert.Equal(encoding.GetPreamble(), File.ReadAllBytes(deleteInfo).Take(encoding.GetPreamble().Length));
             using (var key = Registry.CurrentUser.OpenSubKey(UserKey))
                 Assert.Equal("新名", key.GetValue("valname"));
             using (var key = Registry.LocalMachine.OpenSubKey(MachineKey))

@@ -11,11 +11,11 @@ namespace FileEncoding
     {
         public static Encoding GetType(string FILE_NAME)
         {
-            // This stream is not closed if GetType throws.
-            FileStream fs = new FileStream(FILE_NAME, FileMode.Open, FileAccess.Read);
-            Encoding r = GetType(fs);
-            fs.Close();
-            return r;
+            using (FileStream fs = new FileStream(FILE_NAME, FileMode.Open, FileAccess.Read))
+            {
+                Encoding r = GetType(fs);
+                return r;
+            }
         }
         /// <summary>
         /// 通过给定的文件流，判断文件的编码类型
@@ -36,11 +36,11 @@ namespace FileEncoding
             {
                 enc = System.Text.Encoding.UTF8;
             }
-            else if (bytes[0] == 0xFE && bytes[1] == 0xFF && bytes[2] == 0x00)
+            else if (bytes.Length > 2 && bytes[0] == 0xFE && bytes[1] == 0xFF && bytes[2] == 0x00)
             {
                 enc = System.Text.Encoding.BigEndianUnicode;
             }
-            else if (bytes[0] == 0xFF && bytes[1] == 0xFE && bytes[2] == 0x41)
+            else if (bytes.Length > 1 && bytes[0] == 0xFF && bytes[1] == 0xFE)
             {
                 enc = System.Text.Encoding.Unicode;
             }

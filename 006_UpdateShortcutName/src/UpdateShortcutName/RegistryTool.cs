@@ -32,18 +32,20 @@ namespace UpdateShortcutName
                 userRegistryKey = Registry.CurrentUser.OpenSubKey(UserSubKey, true);
                 if(userRegistryKey == null)
                     return;
-                // Throws when the value is missing; the catch below then skips the rewrite and the
-                // Close call.
+                // Throws when the value is missing; the catch below then skips the rewrite.
                 string oldValue = userRegistryKey.GetValue(Valname).ToString();
                 string newValue = ShortcutManager.Instance.GetNewNameByOldName(oldValue);
                 if (!string.IsNullOrWhiteSpace(newValue))
                 {
                     userRegistryKey.SetValue(Valname, newValue);
                 }
-                userRegistryKey.Close();
             }
             catch (Exception ex)
             {             
+            }
+            finally
+            {
+                userRegistryKey?.Close();
             }
         }
         /// <summary>

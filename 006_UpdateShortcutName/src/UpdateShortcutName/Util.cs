@@ -59,9 +59,8 @@ namespace UpdateShortcutName
                 string newName = ShortcutManager.Instance.GetNewNameByOldName(oldName);
                 if (!string.IsNullOrWhiteSpace(newName))
                 {
-                    // Replace acts on every match in the full path, so a parent folder sharing the
-                    // old name is renamed in the path too.
-                    string newDesktopPath = desktop.Replace(oldName, newName);
+                    // Only the file name changes; a parent folder sharing the old name keeps it.
+                    string newDesktopPath = Path.Combine(Path.GetDirectoryName(desktop), newName + Path.GetExtension(desktop));
                     try
                     {
                         // An existing target is deleted first because File.Move fails when the
@@ -88,7 +87,7 @@ namespace UpdateShortcutName
                 string newStartMenuFolderName = ShortcutManager.Instance.GetNewNameByOldName(oldStartMenuFolderName);
                 if (!string.IsNullOrWhiteSpace(newStartMenuFolderName))
                 {
-                    string newFolderPath = dir.FullName.Replace(oldStartMenuFolderName, newStartMenuFolderName);
+                    string newFolderPath = Path.Combine(dir.Parent.FullName, newStartMenuFolderName);
                     try {
                         if (Directory.Exists(newFolderPath))
                         {
@@ -115,7 +114,7 @@ namespace UpdateShortcutName
                     string newShortcutName = ShortcutManager.Instance.GetNewNameByContainOldName(shortcutName);
                     if (!string.IsNullOrWhiteSpace(newShortcutName))
                     {
-                        string newStartMenuPath = file.FullName.Replace(shortcutName, newShortcutName);
+                        string newStartMenuPath = Path.Combine(file.DirectoryName, newShortcutName + file.Extension);
                         try
                         {
                             if (File.Exists(newStartMenuPath))
