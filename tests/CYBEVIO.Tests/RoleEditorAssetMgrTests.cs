@@ -99,6 +99,10 @@ namespace DevTools.Tests
             var missing = ResourceCenterFolder.Add(NdType.Avatar);
             new RoleEditorAssetMgr().RequestBodyPartTextureByIdList(new List<string> { a.guid, missing.guid, b.guid }, (code, list, param) => results.Add((code, list.Count)));
             Assert.Equal(new[] { (ReturnCode.Fail, 1) }, results);
+
+            results.Clear();
+            new RoleEditorAssetMgr().RequestBodyPartTextureByIdList(new List<string> { "bad id" }, (code, list, param) => results.Add((code, list.Count)));
+            Assert.Equal(new[] { (ReturnCode.Success, 0) }, results);
         }
     }
 }

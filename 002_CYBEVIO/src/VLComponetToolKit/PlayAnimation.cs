@@ -111,6 +111,8 @@ namespace CYBEVIO.VLComponetToolKit
                 }
                 else
                 {
+                    // Past the blend window the old inputs end at weight 0 and the new clip at 1.
+                    SetMixingWeight(0f);
                     isMixing = false;
                 }
             }

@@ -33,7 +33,9 @@ namespace CYBEVIO.VLComponetToolKit
         public override void AssetInstance(object obj)
         {
             // Works on a copy so the loaded asset itself is not changed.
-            m_goModel = GameObject.Instantiate(obj as GameObject);
+            GameObject goObj = obj as GameObject;
+            if (goObj == null) return;
+            m_goModel = GameObject.Instantiate(goObj);
             if (m_goModel != null)
             {
                 if (m_resGameObject)

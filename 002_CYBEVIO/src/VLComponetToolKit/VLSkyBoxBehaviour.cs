@@ -20,7 +20,9 @@ namespace CYBEVIO.VLComponetToolKit
         /// </summary>
         public override void AssetInstance(object obj)
         {
-            m_goModel =GameObject.Instantiate(obj as GameObject);
+            GameObject goObj = obj as GameObject;
+            if (goObj == null) return;
+            m_goModel = GameObject.Instantiate(goObj);
             if (m_goModel != null)
             {
                 if (m_resGameObject)

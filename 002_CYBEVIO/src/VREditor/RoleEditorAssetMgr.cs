@@ -333,6 +333,11 @@ namespace CYBEVIO.VREditor
             // Only valid GUIDs are counted, so completion is judged against downloads actually
             // started. With three ids, one invalid, Success fires after the second callback.
             int amount = idList.FindAll(IsGuid).Count;
+            // With nothing to download, the (empty) list is complete at once.
+            if (amount == 0 && RequestResourceListFinish != null)
+            {
+                RequestResourceListFinish(ReturnCode.Success, dataList, objParam);
+            }
             foreach (var id in idList)
             {
                 if (!IsGuid(id))
@@ -359,8 +364,7 @@ namespace CYBEVIO.VREditor
                     assetData.obj = param.obj;
                     assetData.downLoadAssetState = DownLoadAssetState.Succeed;
                     dataList.Add(assetData);
-                    // Success fires once, on the callback that completes the list. If every id
-                    // is invalid, amount is 0 and no callback is ever made.
+                    // Success fires once, on the callback that completes the list.
                     if (dataList.Count == amount)
                     {
                         RequestResourceListFinish(ReturnCode.Success, dataList, objParam);

@@ -146,7 +146,7 @@ namespace CYBEVIO.VREditor
         {
             if (loadingList != null && loadingList.Count > 0)
             {
-                foreach (KeyValuePair<LoadPlayer, LodingStruct> item in loadingList)
+                foreach (KeyValuePair<LoadPlayer, LodingStruct> item in new List<KeyValuePair<LoadPlayer, LodingStruct>>(loadingList))
                 {
                     if (item.Key != null && item.Value.loading != null)
                     {
@@ -158,9 +158,10 @@ namespace CYBEVIO.VREditor
                         {
                             item.Value.loading.IsAutoPlaying = true;
                             item.Value.loading.LoadingEnd();
-                            // Clearing loading makes later calls skip this entry, but the entry
-                            // stays in the dictionary.
+                            // Clearing loading stops a running LoadingClamp from drawing; the
+                            // finished entry is dropped.
                             item.Value.loading = null;
+                            loadingList.Remove(item.Key);
                         }
                         else if (!item.Value.isAnimaing && plan != 0 && item.Value.loading.loadIngValue != plan)
                         {
@@ -204,11 +205,12 @@ namespace CYBEVIO.VREditor
             yield break;
         }
 
-        static IEnumerator LoadingEnd(GameObject obj)
+        static IEnumerator LoadingEnd(GameObject obj, VL_LoadingItem loadingItem)
         {
             // Keeps the character hidden for 1.5 s so the loading indicator can finish first.
             yield return new WaitForSeconds(1.5f);
             obj.SetActive(true);
+            characterList.Remove(loadingItem);
             yield break;
         }
 
@@ -266,13 +268,13 @@ namespace CYBEVIO.VREditor
                             CharacterEditor.EditorEnable(goRole, false);
                             if (goRole)
                             {
-                                // Only the first character for a given loading item is hidden and
-                                // tracked; later ones show at once.
+                                // A loading item hides one character at a time; one created while
+                                // it is still hidden shows at once.
                                 if (loadingItem != null && !characterList.ContainsKey(loadingItem))
                                 {
                                     goRole.SetActive(false);
                                     characterList.Add(loadingItem, goRole);
-                                    CoroutineMgr.StartCoroutine(LoadingEnd(goRole));
+                                    CoroutineMgr.StartCoroutine(LoadingEnd(goRole, loadingItem));
                                 }
 
                                 //创建模型过后，统一执行材质的处理逻辑
