@@ -214,6 +214,11 @@ public class StatisticManager
             Marshal.StructureToPtr(sttrs[i], arrays[i], false);
         }
         AddEventMap(eventId, arrays, count);
+        // The SDK has read the pairs when the call returns, so each block is freed.
+        for (int i = 0; i < count; i++)
+        {
+            Marshal.FreeHGlobal(arrays[i]);
+        }
     }
 
     /// <summary>
@@ -241,6 +246,10 @@ public class StatisticManager
             Marshal.StructureToPtr(sttrs[i], arrays[i], false);
         }
         AddEventMapValue(eventId, arrays, count, value);
+        for (int i = 0; i < count; i++)
+        {
+            Marshal.FreeHGlobal(arrays[i]);
+        }
     }
 
     /// <summary>

@@ -52,20 +52,19 @@ public class TelretiaIniReader : TelretiaIniBase
         int start = 0; 
         while(true)
         {
-            // Each "]\r\n" is taken as the end of a header, and the text back to the preceding '['
-            // is the section name.
+            // Each "]\r\n" on a line that starts with '[' ends a header, and the text between the
+            // two is the section name.
             int end = pMainContent.IndexOf(s, start + 1);
             if (end < 0)
             {
                 break;
             }
-            int dividerIndex = end;
-            while (!pMainContent[dividerIndex].Equals('['))
+            int dividerIndex = pMainContent.LastIndexOf('\n', end) + 1;
+            if (pMainContent[dividerIndex].Equals('['))
             {
-                dividerIndex--;
+                string tempStr = pMainContent.Substring(dividerIndex + 1, end - dividerIndex - 1);
+                sections.Add(tempStr);
             }
-            string tempStr = pMainContent.Substring(dividerIndex + 1, end - dividerIndex - 1);
-            sections.Add(tempStr);
             //查找下一个section
             start = end + 1;
         }

@@ -37,8 +37,7 @@ public class TelretiaIniWriter : TelretiaIniBase
         // Removes the CRLF in front of the key together with the key's line, leaving the following
         // line break in place.
         m_MainContent = pMainContent.Remove(startIndex, endIndex - startIndex);
-        WriteToFile();
-        return true;
+        return WriteToFile();
     }
 
     /// <summary>
@@ -52,15 +51,18 @@ public class TelretiaIniWriter : TelretiaIniBase
         {
             return false;
         }
-        // The section runs up to the next '[' anywhere, including one inside a value.
-        int end = pMainContent.IndexOf("[", node_StartIndex + 1);
+        // The section runs up to the next line that starts with '['.
+        int end = pMainContent.IndexOf("\r\n[", node_StartIndex + 1);
         if (end < 0)
         {
             end = pMainContent.Length;
         }
+        else
+        {
+            end += c_lineSplit.Length;
+        }
         m_MainContent = pMainContent.Remove(node_StartIndex, end - node_StartIndex);
-        WriteToFile();
-        return true;
+        return WriteToFile();
     }
 
     public void WriteValue(string section, string key, string value)
@@ -141,10 +143,9 @@ public class TelretiaIniWriter : TelretiaIniBase
         WriteToFile();
     }
 
-    private void WriteToFile()
+    private bool WriteToFile()
     {
-        // Write errors are swallowed. m_MainContent keeps the change even if the file was not
-        // written.
+        // On a write error the change is dropped, so the content is read from the file again.
         try
         {
             StreamWriter sw = new StreamWriter(m_IniPath, false, m_Encoding);
@@ -154,8 +155,10 @@ public class TelretiaIniWriter : TelretiaIniBase
         }
         catch (System.Exception)
         {
-            return;
+            m_MainContent = null;
+            return false;
         }
+        return true;
     }
 
 }

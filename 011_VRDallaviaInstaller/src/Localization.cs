@@ -335,7 +335,9 @@ namespace VR_Dallavia_Installer
 			var key = @"Control Panel\International\Geo";
 			// Nation is the Windows geographic location id. It is compared as a string against
 			// each entry's "id". A missing key or value throws here rather than returning null.
-			string countryCode = Registry.CurrentUser.OpenSubKey(key).GetValue("Nation").ToString();
+			string countryCode;
+			using (RegistryKey geo = Registry.CurrentUser.OpenSubKey(key))
+				countryCode = geo.GetValue("Nation").ToString();
 			var rootNode = TelretiaTool.ReadJson(s_RegionConfigPath);
 			if (rootNode == null) return null;
 			var langueAreaNode = rootNode["LangueArea"];

@@ -56,14 +56,14 @@ namespace DevTools.Tests
         public void JsonIsReadOncePerPathAndWrittenAsATree()
         {
             string path = Path.Combine(ProgramRun.NewFolder(), "a.json");
-            File.WriteAllText(path, "{\"a\":[1,2],\"b\":{\"c\":\"d\"}}");
+            File.WriteAllText(path, "{\"a\":[1,2],\"b\":{\"c\":\"d, {e}\"}}");
             JsonData first = TelretiaTool.ReadJson(path);
             File.WriteAllText(path, "{}");
             Assert.Same(first, TelretiaTool.ReadJson(path));
             Assert.Null(TelretiaTool.ReadJson(path + ".missing"));
 
             TelretiaTool.WriteJson(path, first);
-            Assert.Equal("{\n\t\"a\":[\n\t\t1,\n\t\t2\n\t],\n\t\"b\":{\n\t\t\"c\":\"d\"\n\t}\n}", File.ReadAllText(path));
+            Assert.Equal("{\n\t\"a\":[\n\t\t1,\n\t\t2\n\t],\n\t\"b\":{\n\t\t\"c\":\"d, {e}\"\n\t}\n}", File.ReadAllText(path));
         }
 
         [Fact]
@@ -96,17 +96,17 @@ namespace DevTools.Tests
         }
 
         [Fact]
-        public void CopyFolderCopiesEveryFileFlatIntoTargetAndName()
+        public void CopyFolderCopiesTheTreeIntoTargetAndName()
         {
             string src = Path.Combine(ProgramRun.NewFolder(), "Res"), target = ProgramRun.NewFolder();
             Directory.CreateDirectory(Path.Combine(src, "sub"));
             File.WriteAllText(Path.Combine(src, "a.txt"), "a");
-            File.WriteAllText(Path.Combine(src, "sub", "b.txt"), "b");
+            File.WriteAllText(Path.Combine(src, "sub", "a.txt"), "b");
 
             TelretiaTool.CopyFolder(src, target);
 
             Assert.Equal("a", File.ReadAllText(Path.Combine(target, "Res", "a.txt")));
-            Assert.Equal("b", File.ReadAllText(Path.Combine(target, "Res", "b.txt")));
+            Assert.Equal("b", File.ReadAllText(Path.Combine(target, "Res", "sub", "a.txt")));
         }
 
         [Fact]

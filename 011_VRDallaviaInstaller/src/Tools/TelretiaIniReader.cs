@@ -61,8 +61,8 @@ namespace VR_Dallavia_Installer.Tools
         /// <returns>Section列表</returns>  
         public List<String> GetAllSections()
         {
-            // Any "]" followed by the separator marks a header end. The name is the text between
-            // it and the nearest '[' before it.
+            // A "]" followed by the separator on a line that starts with '[' marks a header end.
+            // The name is the text between the two.
             List<String> list = new List<string>();
             String sectionTag = String.Format("]{0}", c_lineSplit);
             int indexStart = 0;
@@ -75,13 +75,12 @@ namespace VR_Dallavia_Installer.Tools
                     break;
                 }
 
-                int start = index;
-                while (!pMainContent[start].Equals('['))
+                int start = pMainContent.LastIndexOf('\n', index) + 1;
+                if (pMainContent[start].Equals('['))
                 {
-                    start--;
+                    String tempString = pMainContent.Substring(start + 1, index - start - 1);
+                    list.Add(tempString);
                 }
-                String tempString = pMainContent.Substring(start + 1, index - start - 1);
-                list.Add(tempString);
 
                 indexStart = index + 1;
             }

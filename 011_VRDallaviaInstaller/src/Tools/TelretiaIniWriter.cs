@@ -115,8 +115,7 @@ namespace VR_Dallavia_Installer.Tools
             // one.
             int removeLength = Math.Min(lineEnd - keyOfSecIndexStart, pMainContent.Length - keyOfSecIndexStart);
             m_MainContent = pMainContent.Remove(keyOfSecIndexStart, removeLength);
-            WriteToFile();
-            return true;
+            return WriteToFile();
         }
 
         /// <summary>  
@@ -131,17 +130,20 @@ namespace VR_Dallavia_Installer.Tools
                 return false;
             }
 
-            // Removal stops at the next '[' after the header, or at the end of the content.
-            int end = pMainContent.IndexOf("[", start + 1);
+            // Removal stops at the next line that starts with '[', or at the end of the content.
+            int end = pMainContent.IndexOf("\r\n[", start + 1);
             if (end < 0)
             {
                 end = pMainContent.Length;
             }
+            else
+            {
+                end += c_lineSplit.Length;
+            }
 
             m_MainContent = pMainContent.Remove(start, (end - start));
 
-            WriteToFile();
-            return true;
+            return WriteToFile();
         }
 
 
@@ -196,10 +198,10 @@ namespace VR_Dallavia_Installer.Tools
         }
 
         /// <summary>
-        /// Writes with m_Encoding and overwrites the file. Any exception is caught here, so callers
-        /// get no failure signal.
+        /// Writes with m_Encoding and overwrites the file. On an exception the change is dropped,
+        /// so the content is read from the file again, and false is returned.
         /// </summary>
-        private void WriteToFile()
+        private bool WriteToFile()
         {
             try
             {
@@ -210,7 +212,10 @@ namespace VR_Dallavia_Installer.Tools
             }
             catch (Exception)
             {
+                m_MainContent = null;
+                return false;
             }
+            return true;
         }
 
         #endregion

@@ -53,12 +53,14 @@ namespace VR_Dallavia_Installer.Tools
         }
 
         /// <summary>
-        /// Pretty-prints compact JSON. It breaks the line after '{', '[' and ',' and before '}' and
-        /// ']', and indents one tab per level. For example, {"a":1} becomes "{\n\t"a":1\n}".
+        /// Pretty-prints compact JSON. Outside string values it breaks the line after '{', '[' and
+        /// ',' and before '}' and ']', and indents one tab per level. For example, {"a":1} becomes
+        /// "{\n\t"a":1\n}".
         /// </summary>
         public static String JsonTree(String json)
         {
             int level = 0;
+            bool inString = false, escaped = false;
             char[] arrayJson = json.ToArray();
             String result = String.Empty;
 
@@ -72,6 +74,16 @@ namespace VR_Dallavia_Installer.Tools
                 {
                     result += TreeLevel(level);
                 }
+
+                // A string value is copied as it is, up to its closing quote.
+                if (inString)
+                {
+                    result += ss;
+                    inString = escaped || ss != '"';
+                    escaped = !escaped && ss == '\\';
+                    continue;
+                }
+                inString = ss == '"';
 
                 switch (ss)
                 {
@@ -134,11 +146,12 @@ namespace VR_Dallavia_Installer.Tools
                     Directory.CreateDirectory(dir);
                 }
                 // FileMode.Create truncates an existing file.
-                FileStream fileStream = new FileStream(path, FileMode.Create);
-                StreamWriter streamWriter = new StreamWriter(fileStream);
-                streamWriter.Write(text);
-                streamWriter.Close();
-                fileStream.Close();
+                using (FileStream fileStream = new FileStream(path, FileMode.Create))
+                {
+                    StreamWriter streamWriter = new StreamWriter(fileStream);
+                    streamWriter.Write(text);
+                    streamWriter.Close();
+                }
                 return true;
             }
             catch (System.Exception e)
@@ -323,8 +336,8 @@ namespace VR_Dallavia_Installer.Tools
         #endregion
 
         /// <summary>
-        /// Copies into tarPath\&lt;source folder name&gt;. Files from all subfolders land flat in
-        /// that one folder, and files with the same name overwrite each other.
+        /// Copies into tarPath\&lt;source folder name&gt;. Files from subfolders keep their place
+        /// below it.
         /// </summary>
         public static void CopyFolder(String srcPath, String tarPath)
         {
@@ -344,7 +357,8 @@ namespace VR_Dallavia_Installer.Tools
             FileInfo[] files = sourceDir.GetFiles("*", SearchOption.AllDirectories);
             foreach (FileInfo info in files)
             {
-                String targetFilePath = Path.Combine(targetDir, info.Name);
+                String targetFilePath = Path.Combine(targetDir, info.FullName.Substring(sourceDir.FullName.TrimEnd(Path.DirectorySeparatorChar).Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(targetFilePath));
                 info.CopyTo(targetFilePath, true);
             }
         }
