@@ -98,11 +98,12 @@ public static class TelretiaLogger4Net
 
             // FileMode.Append creates the file if missing and adds to its end, so earlier entries
             // are kept.
-            FileStream stream = new FileStream(path, FileMode.Append);
-            StreamWriter writer = new StreamWriter(stream, encoding);
-            writer.Write(text);
-            writer.Close();
-            stream.Close();
+            using (FileStream stream = new FileStream(path, FileMode.Append))
+            {
+                StreamWriter writer = new StreamWriter(stream, encoding);
+                writer.Write(text);
+                writer.Close();
+            }
             return true;
         }
         catch(Exception e)

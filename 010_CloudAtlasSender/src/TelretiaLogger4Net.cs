@@ -108,11 +108,12 @@ public static class TelretiaLogger4Net
                 Directory.CreateDirectory(dirPath);
             }
             // Append mode creates the file if it is missing and otherwise adds to its end.
-            FileStream fileStream = new FileStream(path, FileMode.Append);
-            StreamWriter stream = new StreamWriter(fileStream, encoding);
-            stream.Write(text);
-            stream.Close();
-            fileStream.Close();
+            using (FileStream fileStream = new FileStream(path, FileMode.Append))
+            {
+                StreamWriter stream = new StreamWriter(fileStream, encoding);
+                stream.Write(text);
+                stream.Close();
+            }
             return true;
         }
         catch (Exception e)

@@ -148,13 +148,13 @@ namespace RegistryTool
                 // The icon path is taken relative to the exe's folder. For example, exePath
                 // C:\App\VRLife.exe with logoPath pe.ico gives C:\App\pe.ico.
                 rgkDefaultIcon.SetValue("", Path.Combine(exeDir, logoPath));
-                // subExample is replaced by the command key here, so only that key is closed
-                // below. The extension key and DefaultIcon are never closed.
-                subExample = subExample.CreateSubKey("shell\\open\\command");
+                rgkDefaultIcon.Close();
+                RegistryKey rgkCommand = subExample.CreateSubKey("shell\\open\\command");
                 // The command line quotes the exe path so paths with spaces still work. The opened
                 // file reaches the app as a single argument "FilePath=<path>", where the shell
                 // substitutes %1.
-                subExample.SetValue("", "\"" + exePath + "\" " + "\"FilePath=%1\"");
+                rgkCommand.SetValue("", "\"" + exePath + "\" " + "\"FilePath=%1\"");
+                rgkCommand.Close();
                 
             }
             catch (Exception exp)
@@ -162,8 +162,7 @@ namespace RegistryTool
                 TelretiaLogger4Net.LogError(string.Format("CreateRelevant: exception : {0}", exp.Message));
             }
 
-            // If a call in the try block above throws, the command key may not exist yet.
-            // Whichever key subExample points to at that moment is the one closed.
+            // The extension key is closed whether or not the try block above finished.
             subExample.Close();
         }
 
@@ -321,11 +320,12 @@ namespace RegistryTool
 
                 // Append creates the file on first use and keeps earlier entries. Any IO failure
                 // is written to the console and returns false rather than throwing.
-                FileStream fs = new FileStream(path, FileMode.Append);
-                StreamWriter sw = new StreamWriter(fs, encoding);
-                sw.Write(text);
-                sw.Close();
-                fs.Close();
+                using (FileStream fs = new FileStream(path, FileMode.Append))
+                {
+                    StreamWriter sw = new StreamWriter(fs, encoding);
+                    sw.Write(text);
+                    sw.Close();
+                }
                 ret = true;
             }
             catch (Exception ex)

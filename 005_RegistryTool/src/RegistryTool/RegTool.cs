@@ -113,13 +113,13 @@ namespace RegistryTool
                 RegistryKey dKey = rKey.CreateSubKey("DefaultIcon");
                 string dir = Path.GetDirectoryName(exePath);
                 dKey.SetValue("", Path.Combine(dir, logoPath));
+                dKey.Close();
 
-                // rKey is reassigned to the command key, so the extension key opened above is not
-                // the one closed below.
-                rKey = rKey.CreateSubKey("shell\\open\\command"); // 打开方式
+                RegistryKey cKey = rKey.CreateSubKey("shell\\open\\command"); // 打开方式
                 // Produces a command like "C:\App\client.exe" "FilePath=%1", where Explorer
                 // replaces %1 with the opened file's path.
-                rKey.SetValue("", "\"" + exePath + "\" \"FilePath=%1\"");
+                cKey.SetValue("", "\"" + exePath + "\" \"FilePath=%1\"");
+                cKey.Close();
             }
             catch (Exception e)
             {
