@@ -104,8 +104,8 @@ namespace VLResValidateCheck.Scripts
             }
             VFolder vf = new VFolder();
             DirectoryInfo folder = new DirectoryInfo(srcPath);
-            int maxFileSize = 0;
-            int allFileSize = 0;
+            long maxFileSize = 0;
+            long allFileSize = 0;
             string maxFileName = "";
             foreach (FileInfo file in folder.GetFiles("*", SearchOption.AllDirectories))
             {
@@ -132,12 +132,10 @@ namespace VLResValidateCheck.Scripts
                 
                 {
                     FileInfo fileinfo = new FileInfo(vFilePath);
-                    // Sizes are summed in int, so totals above about 2 GB overflow and go
-                    // negative.
-                    allFileSize += (int) fileinfo.Length;
+                    allFileSize += fileinfo.Length;
                     if (fileinfo.Length > maxFileSize)
                     {
-                        maxFileSize = (int) fileinfo.Length;
+                        maxFileSize = fileinfo.Length;
                         // Records the source path, while the size measured is that of the copied
                         // cache file.
                         maxFileName = file.FullName;

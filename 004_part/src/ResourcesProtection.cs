@@ -302,7 +302,8 @@ public static class SIPCDataStorage
                 }
                 else
                 {
-                    currentHashTable.Add(p_key, p_value);
+                    // Set, not Add: another caller may have stored the same new key meanwhile.
+                    currentHashTable[p_key] = p_value;
                 }
             }
         }
