@@ -58,6 +58,24 @@ namespace DevTools.Tests
         }
 
         [Fact]
+        public void ARowShownAndHiddenLeavesTheNextRowTheSameHeight()
+        {
+            using (var x = new XDisplay())
+            using (var packager = new Packager(x))
+            {
+                packager.Write(Package("g1", "Alpha", Finished));
+                x.Window("【Alpha】生成成功");
+                int oneRow = FormHeight(x);
+
+                packager.Write(Package("g1", "Alpha", Aborting, true));
+                XDisplay.Until(() => x.Windows("【Alpha】生成成功").Count == 0, "the row to go");
+                packager.Write(Package("g2", "Beta", Finished));
+                x.Window("【Beta】生成成功");
+                Assert.Equal(oneRow, FormHeight(x));
+            }
+        }
+
+        [Fact]
         public void EachRowButtonWritesItsRequest()
         {
             using (var x = new XDisplay())

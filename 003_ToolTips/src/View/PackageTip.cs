@@ -28,6 +28,8 @@ namespace ToolTips.View
 
         private bool IsMin;
 
+        private bool? isAllDownloadShown;
+
         public PackageTip()
         {
             
@@ -175,6 +177,10 @@ namespace ToolTips.View
             }
             else
             {
+                // The icon is loaded only when the state changes, not on every pass of the loop.
+                if (isAllDownloadShown == isAllDownload)
+                    return;
+                isAllDownloadShown = isAllDownload;
                 if (isAllDownload)
                 {
                     string path = Application.StartupPath + "/image/complete.ico";
@@ -297,10 +303,12 @@ namespace ToolTips.View
                         index++;
                     }
                 }
-                Height -= initSize;
+                // The last row takes back the 2 px smaller step of the first.
+                Height -= msgList.Count == 0 ? initSize - 2 : initSize;
                 windowSize = Size;
                 SetLocation();
                 Controls.Remove(msgPanel);
+                msgPanel.Dispose();
                 ShowOrHideForm();
             }
         }
@@ -325,6 +333,7 @@ namespace ToolTips.View
                     string path = Application.StartupPath + "/image/67.png";
                     if (File.Exists(path))
                     {
+                        msgPanel.Btn.BackgroundImage?.Dispose();
                         msgPanel.Btn.BackgroundImage = System.Drawing.Image.FromFile(path);
                     }
 
@@ -347,6 +356,7 @@ namespace ToolTips.View
                     string path1 = Application.StartupPath + "/image/115.png";
                     if (File.Exists(path1))
                     {
+                        msgPanel.Btn.BackgroundImage?.Dispose();
                         msgPanel.Btn.BackgroundImage = System.Drawing.Image.FromFile(path1);
                     }
 
@@ -366,6 +376,7 @@ namespace ToolTips.View
                     string path2 = Application.StartupPath + "/image/91.png";
                     if (File.Exists(path2))
                     {
+                        msgPanel.Btn.BackgroundImage?.Dispose();
                         msgPanel.Btn.BackgroundImage = System.Drawing.Image.FromFile(path2);
                     }
 
