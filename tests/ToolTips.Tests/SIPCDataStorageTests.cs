@@ -14,6 +14,7 @@ namespace DevTools.Tests
             {
                 packager.Write("{\"Guid\":\"g1\",\"Name\":\"Alpha\",\"Status\":3}");
                 int port = packager.Port();
+                packager.WaitFor("PackageData g1", r => true);
                 SIPCDataStorage.InitializeClientDataStorage(port);
 
                 Assert.Equal("Alpha", SIPCDataStorage.GetValue<PackageData>("g1").Name);
