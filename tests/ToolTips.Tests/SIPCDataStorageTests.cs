@@ -20,6 +20,7 @@ namespace DevTools.Tests
                 Assert.Equal("Alpha", SIPCDataStorage.GetValue<PackageData>("g1").Name);
                 SIPCDataStorage.SetValue<PackageData>("g9", new PackageData { Guid = "g9", Name = "FromTest", Status = PackageStatus.Success });
                 Assert.Equal("FromTest", (string)packager.WaitFor("PackageData g9", r => true)["Name"]);
+                x.Window("【FromTe...】生成成功");
                 Assert.Equal(new[] { "g1", "g9" }, SIPCDataStorage.GetList<PackageData>().Select(p => p.Guid).OrderBy(g => g));
                 Assert.True(SIPCDataStorage.IsExist<PackageData>("g9"));
                 Assert.False(SIPCDataStorage.IsExist<Folder>("g9"));

@@ -352,7 +352,7 @@ namespace ToolTips.View
                     msgPanel.Btn.Size = new Size(115, 25);
                     msgPanel.Btn.Location = new Point(182, 5);
                     // Here the Tag holds the full .apk path for OpenFile instead of a Guid.
-                    msgPanel.Btn.Tag = Path.Combine(packageData.Path, packageData.Name + ".apk");
+                    msgPanel.Btn.Tag = Path.Combine(packageData.Path ?? "", packageData.Name + ".apk");
                     string path1 = Application.StartupPath + "/image/115.png";
                     if (File.Exists(path1))
                     {
