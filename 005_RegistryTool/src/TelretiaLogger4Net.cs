@@ -53,9 +53,8 @@ public static class TelretiaLogger4Net
         {
             return;
         }
-        Boolean trace = true;
         //parameters:skipFrames; fNeedFileInfo 
-        String stackTrace = new StackTrace(1, trace).ToString();
+        String stackTrace = new StackTrace(1, true).ToString();
 
         StringBuilder sbStackRead = new StringBuilder();
         string[] arrStack = stackTrace.Split('\n');

@@ -187,21 +187,21 @@ namespace RegistryTool
             string regUserChoice = @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + extension + @"\UserChoice";
 
             // 例如 HKEY_CURRENT_USER/Software/Microsoft/Windows/CurrentVersion/Explorer/FileExts/.zol/OpenWithList
-            string subkey = @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + extension + @"\OpenWithList";
+            string openWithListKey = @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + extension + @"\OpenWithList";
 
             // OpenWithProgids
-            string subkey2 = @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + extension + @"\OpenWithProgids";
+            string openWithProgidsKey = @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + extension + @"\OpenWithProgids";
 
             try
             {
                 // Passing false makes a missing key a no-op instead of an exception, so an
                 // extension with no user choices still reaches the icon refresh.
                 Registry.CurrentUser.DeleteSubKey(regUserChoice, false);
-                Registry.CurrentUser.DeleteSubKey(subkey, false);
-                Registry.CurrentUser.DeleteSubKey(subkey2, false);
+                Registry.CurrentUser.DeleteSubKey(openWithListKey, false);
+                Registry.CurrentUser.DeleteSubKey(openWithProgidsKey, false);
 
                 // 刷新图标
-                SHChangeNotify((uint)0x08000000, 0, IntPtr.Zero, IntPtr.Zero);
+                SHChangeNotify(0x08000000, 0, IntPtr.Zero, IntPtr.Zero);
             }
             catch (Exception exp)
             {

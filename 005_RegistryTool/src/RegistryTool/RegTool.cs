@@ -135,18 +135,18 @@ namespace RegistryTool
         public static void DelOpenListRegistryKey(string extension)
         {
             //默认打开方式  
-            string subKeyTemp0 = @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + extension + @"\UserChoice";
+            string userChoiceKey = @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + extension + @"\UserChoice";
             //“打开方式”列表：  
-            string subKeyTemp01 = @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + extension + @"\OpenWithList";
+            string openWithListKey = @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + extension + @"\OpenWithList";
             //“打开方式”列表：  
-            string subKeyTemp02 = @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + extension + @"\OpenWithProgids";
+            string openWithProgidsKey = @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\" + extension + @"\OpenWithProgids";
 
             try
             {
                 // A missing key is skipped, so the other lists and the shell notification still run.
-                Registry.CurrentUser.DeleteSubKey(subKeyTemp0, false);
-                Registry.CurrentUser.DeleteSubKey(subKeyTemp01, false);
-                Registry.CurrentUser.DeleteSubKey(subKeyTemp02, false);
+                Registry.CurrentUser.DeleteSubKey(userChoiceKey, false);
+                Registry.CurrentUser.DeleteSubKey(openWithListKey, false);
+                Registry.CurrentUser.DeleteSubKey(openWithProgidsKey, false);
 
                 // SHCNE_ASSOCCHANGED with no items tells Explorer associations changed so it
                 // refreshes icons and open-with choices.
@@ -154,7 +154,7 @@ namespace RegistryTool
             }
             catch (Exception e)
             {
-                TelretiaLogger4Net.LogError($"DelOpenListRegistryKey failed ! subKey : {subKeyTemp0}, exception: {e.Message}");
+                TelretiaLogger4Net.LogError($"DelOpenListRegistryKey failed ! subKey : {userChoiceKey}, exception: {e.Message}");
             }
         }
 
