@@ -19,17 +19,17 @@ public class TelretiaIniReader : TelretiaIniBase
         }
 
         // The section ends at the next line that starts with '['.
-        int start = pMainContent.IndexOf("\r\n[", node_StartIndex + 1);
-        if (start < 0)
+        int sectionEnd = pMainContent.IndexOf("\r\n[", node_StartIndex + 1);
+        if (sectionEnd < 0)
         {
-            start = pMainContent.Length - 1;
+            sectionEnd = pMainContent.Length - 1;
         }
 
         // A key must begin a line, as "\r\nKey=". Spaces around '=' count as part of the key or
         // value.
-        string key1 = string.Format("{0}{1}=", c_lineSplit, key);
-        int startIndex = pMainContent.IndexOf(key1, node_StartIndex + 1);
-        if (startIndex < 0 || startIndex >= start)
+        string keyStr = string.Format("{0}{1}=", c_lineSplit, key);
+        int startIndex = pMainContent.IndexOf(keyStr, node_StartIndex + 1);
+        if (startIndex < 0 || startIndex >= sectionEnd)
         {
             return string.Empty;
         }
@@ -39,9 +39,9 @@ public class TelretiaIniReader : TelretiaIniBase
         {
             endIndex = pMainContent.Length;
         }
-        // Example: for "\r\nId=7\r\n" found at 20, key1 is 5 characters long, so the value starts
+        // Example: for "\r\nId=7\r\n" found at 20, keyStr is 5 characters long, so the value starts
         // at 25 and runs endIndex-25 characters.
-        string value = pMainContent.Substring(startIndex + key1.Length, endIndex - key1.Length - startIndex);
+        string value = pMainContent.Substring(startIndex + keyStr.Length, endIndex - keyStr.Length - startIndex);
         return value;
     }
 

@@ -18,14 +18,14 @@ public class TelretiaIniWriter : TelretiaIniBase
         {
             return false;
         }
-        int start = pMainContent.IndexOf("\r\n[", node_StartIndex + 1);
-        if (start < 0)
+        int sectionEnd = pMainContent.IndexOf("\r\n[", node_StartIndex + 1);
+        if (sectionEnd < 0)
         {
-            start = pMainContent.Length - 1;
+            sectionEnd = pMainContent.Length - 1;
         }
-        string key1 = string.Format("{0}{1}=", c_lineSplit, key);
-        int startIndex = pMainContent.IndexOf(key1, node_StartIndex + 1);
-        if (startIndex < 0 || startIndex >= start)
+        string keyStr = string.Format("{0}{1}=", c_lineSplit, key);
+        int startIndex = pMainContent.IndexOf(keyStr, node_StartIndex + 1);
+        if (startIndex < 0 || startIndex >= sectionEnd)
         {
             return false;
         }
@@ -79,21 +79,21 @@ public class TelretiaIniWriter : TelretiaIniBase
             AddNewValue(section, key, value);
             return;
         }
-        int start = pMainContent.IndexOf("\r\n[", node_StartIndex + 1);
-        if (start < 0)
+        int sectionEnd = pMainContent.IndexOf("\r\n[", node_StartIndex + 1);
+        if (sectionEnd < 0)
         {
             // Unlike the reader, this uses Length, so a new key can be inserted at the very end of
             // the content.
-            start = pMainContent.Length;
+            sectionEnd = pMainContent.Length;
         }
 
         
-        string key1 = string.Format("{0}{1}=", c_lineSplit, key);
-        int startIndex = pMainContent.IndexOf(key1, node_StartIndex + 1);
-        if (startIndex < 0 || startIndex >= start)
+        string keyStr = string.Format("{0}{1}=", c_lineSplit, key);
+        int startIndex = pMainContent.IndexOf(keyStr, node_StartIndex + 1);
+        if (startIndex < 0 || startIndex >= sectionEnd)
         {
             // A missing key is added as the last line of its section.
-            AddValueWithSction(start, key, value);
+            AddValueWithSction(sectionEnd, key, value);
         }
         else
         {
@@ -104,25 +104,25 @@ public class TelretiaIniWriter : TelretiaIniBase
             }
             // The old text after '=' is removed, then the new value is inserted at the same
             // offset.
-            m_MainContent = pMainContent.Remove(startIndex + key1.Length, endIndex - key1.Length - startIndex);
-            m_MainContent = pMainContent.Insert(startIndex + key1.Length, value);
+            m_MainContent = pMainContent.Remove(startIndex + keyStr.Length, endIndex - keyStr.Length - startIndex);
+            m_MainContent = pMainContent.Insert(startIndex + keyStr.Length, value);
             WriteToFile();
         }
     }
 
     private void AddValueWithSction(int index, string key, string value)
     {
-        StringBuilder nativeStr = new StringBuilder();
+        StringBuilder sb = new StringBuilder();
         string s = string.Format("{0}={1}", key, value);
-        nativeStr.Append(c_lineSplit);
-        nativeStr.Append(s);
+        sb.Append(c_lineSplit);
+        sb.Append(s);
         // Steps back over trailing CR and LF so the new line follows the section's last non-empty
         // line.
         while (pMainContent[index - 1].ToString().Equals("\r") || pMainContent[index - 1].ToString().Equals("\n"))
         {
             index--;
         }
-        m_MainContent = pMainContent.Insert(index, nativeStr.ToString());
+        m_MainContent = pMainContent.Insert(index, sb.ToString());
         WriteToFile();
     }
 

@@ -110,9 +110,9 @@ public static class TelretiaLogger4Net
             // Append mode creates the file if it is missing and otherwise adds to its end.
             using (FileStream fileStream = new FileStream(path, FileMode.Append))
             {
-                StreamWriter stream = new StreamWriter(fileStream, encoding);
-                stream.Write(text);
-                stream.Close();
+                StreamWriter writer = new StreamWriter(fileStream, encoding);
+                writer.Write(text);
+                writer.Close();
             }
             return true;
         }

@@ -57,8 +57,7 @@ namespace CloudAtlasSender
             // The UTF-8 bytes of the channel name are decoded as GB2312, and that string is what
             // Initialize receives as the channel.
             Encoding gb2312 = Encoding.GetEncoding("GB2312");
-            Encoding utf8 = Encoding.UTF8;
-            byte[] bytes_UTF8 = utf8.GetBytes(str);
+            byte[] bytes_UTF8 = Encoding.UTF8.GetBytes(str);
             string newResult = gb2312.GetString(bytes_UTF8);
 
             //初始化游戏统计模块
