@@ -215,7 +215,6 @@ namespace VR_Dallavia_Installer
 			DirNotEmptyWarning = GetValue("DirNotEmptyWarning");
 			InstallFolderTxt = GetValue("InstallFolderTxt");
 			CacheFolderTxt = GetValue("CacheFolderTxt");
-			CacheFolderTxt = GetValue("CacheFolderTxt");
 			CacheFolderSpaceErrorTxt = GetValue("CacheFolderSpaceErrorTxt");
 			CacheFolderPathErrorTxt = GetValue("CacheFolderPathErrorTxt");
 		}

@@ -62,14 +62,14 @@ namespace VR_Dallavia_Installer.Tools
             }
 
             // The old value ends at the next separator or at the end of the content.
-            int valueStart = pMainContent.IndexOf(c_lineSplit, keyIndexStart + 1);
-            if (valueStart < 0)
+            int valueEnd = pMainContent.IndexOf(c_lineSplit, keyIndexStart + 1);
+            if (valueEnd < 0)
             {
-                valueStart = pMainContent.Length;
+                valueEnd = pMainContent.Length;
             }
 
             // remove old value
-            m_MainContent = pMainContent.Remove(keyIndexStart + keyStr.Length, valueStart - keyStr.Length - keyIndexStart);
+            m_MainContent = pMainContent.Remove(keyIndexStart + keyStr.Length, valueEnd - keyStr.Length - keyIndexStart);
             // insert new value
             m_MainContent = pMainContent.Insert(keyIndexStart + keyStr.Length, value);
             // The file is rewritten in full, not patched in place.

@@ -61,16 +61,15 @@ namespace VR_Dallavia_Installer.Tools
         {
             int level = 0;
             bool inString = false, escaped = false;
-            char[] arrayJson = json.ToArray();
             String result = String.Empty;
 
             for (int i = 0; i < json.Length; i ++)
             {
-                char ss = arrayJson[i];
+                char c = json[i];
 
                 // level is above zero only after an opening bracket has been written, so result is
                 // never empty here.
-                if (level > 0 && '\n' == result.ToArray()[result.Length -1])
+                if (level > 0 && '\n' == result[result.Length - 1])
                 {
                     result += TreeLevel(level);
                 }
@@ -78,23 +77,23 @@ namespace VR_Dallavia_Installer.Tools
                 // A string value is copied as it is, up to its closing quote.
                 if (inString)
                 {
-                    result += ss;
-                    inString = escaped || ss != '"';
-                    escaped = !escaped && ss == '\\';
+                    result += c;
+                    inString = escaped || c != '"';
+                    escaped = !escaped && c == '\\';
                     continue;
                 }
-                inString = ss == '"';
+                inString = c == '"';
 
-                switch (ss)
+                switch (c)
                 {
                     case '{':
                     case '[':
-                        result += ss;
+                        result += c;
                         result += "\n";
                         level++;
                         break;
                     case ',':
-                        result += ss;
+                        result += c;
                         result += "\n";
                         break;
                     case '}':
@@ -102,10 +101,10 @@ namespace VR_Dallavia_Installer.Tools
                         result += "\n";
                         level--;
                         result += TreeLevel(level);
-                        result += ss;
+                        result += c;
                         break;
                     default:
-                        result += ss;
+                        result += c;
                         break;
                 }
             }
