@@ -56,10 +56,10 @@ public static class SIPCDataStorage
     /// </summary>
     public static List<T> GetList<T>() where T : class
     {
-        List<T> folders = new List<T>();
+        List<T> items = new List<T>();
         if (g_serverObj == null)
         {
-            return folders;
+            return items;
         }
         Hashtable[] objs = g_serverObj.GetList();
         Type type = typeof(T);
@@ -79,12 +79,12 @@ public static class SIPCDataStorage
                     if (value != null)
                     {
                         var result = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(Newtonsoft.Json.JsonConvert.SerializeObject(value));
-                        folders.Add(result);
+                        items.Add(result);
                     }
                 }
             }
         }
-        return folders;
+        return items;
     }
     /// <summary>
     /// 读取数据

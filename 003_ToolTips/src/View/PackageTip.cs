@@ -107,9 +107,9 @@ namespace ToolTips.View
                     folder.RequestStatus = 2;
                     SIPCDataStorage.SetValue<Folder>("Floder", folder);
                 }
-                List<PackageData> list2 = SIPCDataStorage.GetList<PackageData>();
-                bool is_all_download = true;
-                foreach (PackageData packageData in list2)
+                List<PackageData> packages = SIPCDataStorage.GetList<PackageData>();
+                bool allFinished = true;
+                foreach (PackageData packageData in packages)
                 {
                     if (packageData != null)
                     {
@@ -137,13 +137,13 @@ namespace ToolTips.View
 
                         if (packageData.Status != PackageStatus.Finished)
                         {
-                            is_all_download = false;
+                            allFinished = false;
                         }
                     }
                 }
                 // An empty list counts as not done, so the complete icon needs at least one
                 // package.
-                IsAllDownload((list2.Count > 0) & is_all_download);
+                IsAllDownload((packages.Count > 0) & allFinished);
             }
         }
         private void SetLocation()
@@ -241,14 +241,14 @@ namespace ToolTips.View
                 // 75. Data is re-read so each row shows its latest status.
                 for (int i = 1; i < msgList.Count; i++)
                 {
-                    string str = msgList[i];
-                    if (msgDic.ContainsKey(str))
+                    string rowGuid = msgList[i];
+                    if (msgDic.ContainsKey(rowGuid))
                     {
-                        MsgPanel msgPanel2 = msgDic[str];
-                        if (msgPanel2 != null)
+                        MsgPanel rowPanel = msgDic[rowGuid];
+                        if (rowPanel != null)
                         {
-                            PackageData packageData2 = SIPCDataStorage.GetValue<PackageData>(str);
-                            SetMsgPanel(packageData2, 11 + (i * initSize), msgPanel2);
+                            PackageData rowData = SIPCDataStorage.GetValue<PackageData>(rowGuid);
+                            SetMsgPanel(rowData, 11 + (i * initSize), rowPanel);
                         }
                     }
                 }
@@ -289,16 +289,16 @@ namespace ToolTips.View
                 {
                     for (int i = index; i < msgList.Count; i++)
                     {
-                        string str = msgList[i];
-                        if (msgDic.ContainsKey(str))
+                        string rowGuid = msgList[i];
+                        if (msgDic.ContainsKey(rowGuid))
                         {
-                            MsgPanel msgPanel2 = msgDic[str];
-                            if (msgPanel2 == null)
+                            MsgPanel rowPanel = msgDic[rowGuid];
+                            if (rowPanel == null)
                             {
                                 continue;
                             }
-                            PackageData packageData2 = SIPCDataStorage.GetValue<PackageData>(str);
-                            SetMsgPanel(packageData2, 11 + (index * initSize), msgPanel2);
+                            PackageData rowData = SIPCDataStorage.GetValue<PackageData>(rowGuid);
+                            SetMsgPanel(rowData, 11 + (index * initSize), rowPanel);
                         }
                         index++;
                     }
@@ -413,7 +413,7 @@ namespace ToolTips.View
             if (IsMin && msgList.Count > 0)
             {
                 IsMin = false;
-                Size = new Size(windowSize.Width, windowSize.Height);
+                Size = windowSize;
                 SetVisibleCore(true);
                 ShowInTaskbar = false;
                 WindowState = System.Windows.Forms.FormWindowState.Normal;
