@@ -55,7 +55,6 @@ namespace VLResValidateCheck.Scripts
             
             
             long length = 0;
-            ResCheckAdapterUI ui = this;
             var deps = ResValidateCheck.ResValidateCheck.instance.GetDeps(path);
             List<KeyValuePair<string, long>> files =
                 new List<KeyValuePair<string, long>>();
@@ -175,13 +174,13 @@ namespace VLResValidateCheck.Scripts
         float GetDepsSizeSum(List<string> strings)
         {
             float all = 0;
-            foreach (var VARIABLE in strings)
+            foreach (var path in strings)
             {
                 // Paths missing from the virtual folder add nothing instead of failing.
-                if (VFolder.Exists(VARIABLE))
+                if (VFolder.Exists(path))
                 {
                     {
-                        FileInfo fileinfo = new FileInfo(VARIABLE);
+                        FileInfo fileinfo = new FileInfo(path);
                         all += (int)fileinfo.Length;
                     }
                 }

@@ -13,8 +13,7 @@ namespace FileEncoding
         {
             using (FileStream fs = new FileStream(FILE_NAME, FileMode.Open, FileAccess.Read))
             {
-                Encoding r = GetType(fs);
-                return r;
+                return GetType(fs);
             }
         }
         /// <summary>
